@@ -1,0 +1,25 @@
+using Android.Views.InputMethods;
+using SelleLio.DependencyServices;
+using Plugin.CurrentActivity;
+using static Android.Views.InputMethods.InputMethodManager;
+
+namespace SelleLio.Droid.DependencyServices
+{
+    /// <summary>
+    /// Hides the soft keyboard for the currently focused view of the current activity.
+    /// </summary>
+    public class DismissKeyboardDroid : IDismissKeyboard
+    {
+        public void DismissKeyboard()
+        {
+            var context = CrossCurrentActivity.Current.Activity;
+
+            InputMethodManager inputMethodManager = FromContext(context.ApplicationContext);
+            var activity = CrossCurrentActivity.Current.Activity;
+            // No focused view gives a null token, and the hide call then has no window to act on.
+            var token = activity.CurrentFocus == null ? null : activity.CurrentFocus.WindowToken;
+
+            inputMethodManager.HideSoftInputFromWindow(token, 0);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Android.Content;
+using Xamarin.Forms.Platform.Android;
+
+namespace SelleLio.Droid.Renderers
+{
+    /// <summary>
+    /// Adds nothing to the base scroll view renderer; it only passes the Android context through.
+    /// </summary>
+    public class CustomScrollViewRenderer : ScrollViewRenderer
+    {
+        public CustomScrollViewRenderer(Context context) : base(context)
+        {
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using Android.Content;
+using Android.Views;
+using Android.Widget;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using SwitchCellRenderer = Xamarin.Forms.Platform.Android.SwitchCellRenderer;
+using View = Android.Views.View;
+
+namespace SelleLio.Droid.Renderers
+{
+    public class CustomSwitchCellRenderer : SwitchCellRenderer
+    {
+        /// <summary>
+        /// Assumes the base cell is a LinearLayout whose second child is a LinearLayout with the
+        /// label first, and that the cell is a CustomSwitchCell; any other shape throws an invalid
+        /// cast.
+        /// </summary>
+        protected override View GetCellCore(Cell item, View convertView, ViewGroup parent, Context context)
+        { 
+            View cell = base.GetCellCore(item, convertView, parent, context);
+
+            var layout = (LinearLayout)cell;
+            var switchLayout = layout.GetChildAt(1);            
+
+            var customSwitchcell = (Custom.CustomSwitchCell)item;
+            var textLayout = (LinearLayout)switchLayout;
+            var textView = (TextView)textLayout.GetChildAt(0);
+            // Only the label colour changes; the switch keeps the base styling.
+            textView.SetTextColor(customSwitchcell.LabelColor.ToAndroid());
+
+            return cell;
+        }
+    }
+}

@@ -1,0 +1,166 @@
+using System;
+using System.Threading.Tasks;
+using Xamarin.Auth;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using Prism;
+using Prism.Ioc;
+using Prism.Unity;
+
+using SelleLio.PopupMessage;
+using SelleLio.Views;
+using SelleLio.Services;
+using SelleLio.DependencyServices;
+using SelleLio.Helpers;
+using SelleLio.Models;
+using SelleLio.ViewModels;
+
+using Microsoft.AppCenter;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
+
+namespace SelleLio
+{
+	public partial class App : Prism.Unity.PrismApplication
+    {
+        public const string AppName = "com.example.SelleLio";
+
+        public static App Instance => Current as App;
+
+        public DateTime LastActivityTime { get; set; }
+
+        public App() { }
+
+        public App(IPlatformInitializer initializer = null) : base(initializer) { }
+
+        protected override async void OnInitialized()
+		{
+            InitializeComponent();
+
+            var accounts = AccountStore.Create().FindAccountsForService(AppName);
+
+            // Runs before Login opens so accounts found for AppName are already in secure storage
+            // when the login screen reads them.
+            await SecureStorageAccountStore.MigrateAllAccountsAsync("Facebook", accounts);
+
+            await NavigationService.NavigateAsync("Login");
+        }
+
+		protected override void OnStart()
+		{
+			// Handle when your app starts
+			base.OnStart();
+			AppCenter.Start("ios={ios-app-secret};android={android-app-secret};", typeof(Analytics), typeof(Crashes));
+
+			SetTheme();
+		}
+
+		protected override async void OnSleep()
+		{
+            SaveState();
+
+            // Saved as a persisted property so OnResume can read the sleep time even if the
+            // process is restarted before resuming.
+            Instance.Properties[SleepDateTimePropertyName] = DateTime.Now;
+            await Instance.SavePropertiesAsync();
+            StopInactivityTimer();
+            base.OnSleep();
+		}
+
+        const string SleepDateTimePropertyName = "SleepDateTime";
+
+        public async Task ResetSleepDateTime() 
+        {
+            if (Instance.Properties.ContainsKey(SleepDateTimePropertyName)) {
+                Instance.Properties.Remove(SleepDateTimePropertyName);
+                await Instance.SavePropertiesAsync();
+            }
+        }
+
+		protected override async void OnResume()
+		{
+            base.OnResume();
+            SetTheme();
+            StartInactivityTimer();
+
+            if (Instance.Properties.TryGetValue(SleepDateTimePropertyName, out var _sleepDateTime)) {
+                // Settings.InactivityTime is in minutes; the stored sleep time is compared against
+                // it so that time spent in the background counts toward the idle logout.
+                if ((DateTime.Now - (DateTime)_sleepDateTime).TotalMinutes > Settings.InactivityTime) await GoToBegining();
+            }
+		}
+
+        SelleLio.Custom.Timer timer = null;
+        public void StartInactivityTimer()
+        {
+            // Guard keeps a single timer; a second Start without Stop would leave the old timer
+            // firing.
+            if (timer != null) return;
+
+            LastActivityTime = DateTime.Now;
+
+            // Interval converts minutes to milliseconds, e.g. 5 minutes gives 300000 ms. The
+            // callback rechecks LastActivityTime, so activity since the last tick postpones logout
+            // until a later tick.
+            timer = new SelleLio.Custom.Timer(Settings.InactivityTime * 60 * 1000, async () =>
+            {
+                if ((DateTime.Now - Instance.LastActivityTime).TotalMinutes > Settings.InactivityTime) await GoToBegining();
+            });
+            timer.Start();
+        }
+        public void StopInactivityTimer()
+        {
+            if (timer != null)
+            {
+                timer.Stop();
+                timer = null;
+            }
+        }
+
+        protected async Task GoToBegining()
+        {
+            // Stopped first so the timer cannot trigger a second logout while this one is running.
+            StopInactivityTimer();
+            await AuthService.LogOut();
+            DependencyService.Get<IDismissKeyboard>().DismissKeyboard();
+            // Runs before navigation replaces the stack, while the modal page holding unsaved form
+            // state still exists.
+            SaveState();
+            // The leading slash resets the navigation stack so no signed-in page stays reachable
+            // with Back.
+            await NavigationService.NavigateAsync("/" + nameof(Login));
+            return;
+        }
+
+
+        void SaveState()
+        {
+            var modalPages = MainPage.Navigation.ModalStack;
+            if (modalPages.Count > 0) {
+                var currentModalPage = modalPages[modalPages.Count - 1];
+                // Only a modal wrapped in a NavigationPage is checked; any other modal page yields
+                // null and nothing is saved.
+                var vm = (currentModalPage as NavigationPage)?.CurrentPage?.BindingContext;
+            
+                if (vm is IPersistentViewModel persisted && persisted.IsDirty) {
+                    Instance.Properties[persisted.PersistenceKey] = persisted.State;
+                    Instance.SavePropertiesAsync();
+                }
+            }
+        }
+
+        void SetTheme() {
+            var currentTheme = Current.RequestedTheme;
+            var dictionary = Current.Resources.MergedDictionaries;
+            if (dictionary != null) {
+                // Cleared first so only one theme dictionary is merged at a time.
+                dictionary.Clear();
+                if (currentTheme == Theme.Dark) dictionary.Add(new DarkTheme());
+                else dictionary.Add(new LightTheme());
+            }
+        }
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelleLio.DependencyServices
+{
+    public interface IDismissKeyboard
+    {
+        void DismissKeyboard();
+    }
+}

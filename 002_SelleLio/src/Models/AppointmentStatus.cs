@@ -1,0 +1,14 @@
+namespace SelleLio.Models
+{
+    public enum AppointmentStatus
+    {
+        Unknown,
+        Scheduled,
+        Cancelled,
+        Waiting,
+        WithStaff,
+        WithProvider,
+        CheckedOut,
+        Missed
+    }
+}

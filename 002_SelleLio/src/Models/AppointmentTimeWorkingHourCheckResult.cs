@@ -1,0 +1,10 @@
+namespace SelleLio.Models
+{
+    public enum AppointmentTimeWorkingHourCheckResult
+    {
+        NonWorkingHours,
+        NonWorkingHoursExplicitlySetForUser,
+        WorkingHoursForUser,
+        WorkingHoursForClinic
+    }
+}

@@ -1,0 +1,8 @@
+namespace SelleLio.Models
+{
+    public enum AuthTokenType
+    {
+        AppStream,
+        Mobile
+    }        
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace SelleLio.Models
+{
+    public interface IMonitorDaysInfo
+    {
+        bool IsDayOfWeekMonitored(DayOfWeek dayOfWeek);
+    }
+}

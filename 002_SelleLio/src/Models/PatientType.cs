@@ -1,0 +1,11 @@
+namespace SelleLio.Models
+{
+    public enum PatientType
+    {
+        Addiction,
+        Pain,
+        Cannabis,
+        Psychiatry,
+        PrimaryCare
+    }
+}

@@ -1,0 +1,10 @@
+namespace SelleLio.Models
+{
+    public enum QuickMedType
+    {
+        Standard,
+        Generic,
+        Custom,
+        CommentBased
+    }
+}

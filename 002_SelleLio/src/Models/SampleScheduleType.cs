@@ -1,0 +1,13 @@
+namespace SelleLio.Models
+{
+    public enum SampleScheduleType
+    {
+        None,
+        Fixed,
+        RandomFlexible,
+        RandomKeyedColor,
+        RandomKeyedNumber,
+        RandomKeyedLetter,
+        RecurringReminder
+    }
+}

@@ -1,0 +1,9 @@
+namespace SelleLio.Models
+{
+    public enum SampleTestStatus
+    {
+        Clear,
+        Abnormal,
+        Invalid
+    }
+}

@@ -1,0 +1,10 @@
+namespace SelleLio.Models
+{
+    public enum ScriptDrugType
+    {
+        Methadone,
+        Suboxone,
+        General,
+        Cannabinoid
+    }
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+
+namespace SelleLio.Views
+{
+    public partial class SignSuboxoneScriptPage : ModalPage
+    {
+        public SignSuboxoneScriptPage()
+        {
+            // Builds the XAML layout; Prism autowires the view model from markup.
+            InitializeComponent();
+        }
+    }
+}
