@@ -9,7 +9,6 @@ using Prism;
 using Prism.Ioc;
 using Prism.Unity;
 
-using SelleLio.PopupMessage;
 using SelleLio.Views;
 using SelleLio.Services;
 using SelleLio.DependencyServices;
@@ -35,6 +34,24 @@ namespace SelleLio
 
         public App(IPlatformInitializer initializer = null) : base(initializer) { }
 
+        /// <summary>
+        /// The names given to RegisterForNavigation must match the strings passed to NavigateAsync,
+        /// such as "Login" in OnInitialized.
+        /// </summary>
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            // Singletons give one shared instance for the life of the app, so any state they hold
+            // is seen by every page.
+            containerRegistry.RegisterInstance(ApiClient);
+            containerRegistry.RegisterInstance(UserService);
+            containerRegistry.RegisterInstance(AuthService);
+            containerRegistry.RegisterInstance(PhotoCache);
+            containerRegistry.RegisterSingleton<IActivityLogger, ActivityLogger>();
+
+            //Register each of the Views for navigation
+            containerRegistry.RegisterForNavigation<LoginPage>("Login");
+        }
+
         protected override async void OnInitialized()
 		{
             InitializeComponent();
@@ -43,7 +60,7 @@ namespace SelleLio
 
             // Runs before Login opens so accounts found for AppName are already in secure storage
             // when the login screen reads them.
-            await SecureStorageAccountStore.MigrateAllAccountsAsync("Facebook", accounts);
+            await SecureStorageAccountStore.MigrateAllAccountsAsync("com.syrilio.SelleLio", accounts);
 
             await NavigationService.NavigateAsync("Login");
         }
@@ -130,7 +147,7 @@ namespace SelleLio
             SaveState();
             // The leading slash resets the navigation stack so no signed-in page stays reachable
             // with Back.
-            await NavigationService.NavigateAsync("/" + nameof(Login));
+            await NavigationService.NavigateAsync("/Login");
             return;
         }
 
@@ -157,7 +174,7 @@ namespace SelleLio
             if (dictionary != null) {
                 // Cleared first so only one theme dictionary is merged at a time.
                 dictionary.Clear();
-                if (currentTheme == Theme.Dark) dictionary.Add(new DarkTheme());
+                if (currentTheme == OSAppTheme.Dark) dictionary.Add(new DarkTheme());
                 else dictionary.Add(new LightTheme());
             }
         }

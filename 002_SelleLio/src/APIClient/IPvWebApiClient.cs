@@ -9,7 +9,7 @@ namespace SelleLio.APIClient
     {
         Task<bool> Logout();
 
-        Task<R> GetAsync<R>(string path, IMimeType<R> accept, QueryParameters queryParameters = null);
+        Task<R> GetAsync<R>(string url, IMimeType<R> mimeType, QueryParameters queryParameters = null);
         /// <summary>
         /// When content is given, contentType supplies the body and its media type.
         /// </summary>
@@ -17,8 +17,8 @@ namespace SelleLio.APIClient
         /// <summary>
         /// This overload sends no request body.
         /// </summary>
-        Task<R> PostAsync<R>(string path, IMimeType<R> accept, QueryParameters queryParameters = null);
-        Task<R> PostAsync<C, R>(string path, IMimeType<R> accept, C content = default, IMimeType<C> contentType = null, QueryParameters queryParameters = null);
+        Task<R> PostAsync<R>(string url, IMimeType<R> requestMimeType, QueryParameters queryParameters = null);
+        Task<R> PostAsync<C, R>(string url, IMimeType<R> requestMimeType, C requestModel = default, IMimeType<C> responseMimeType = null, QueryParameters queryParameters = null);
         Task<R> DeleteAsync<R>(string path, IMimeType<R> accept, QueryParameters queryParameters = null);
     }
 }

@@ -67,9 +67,9 @@ namespace SelleLio.APIClient
 
         #region HTTP Methods
 
-        public Task<R> GetAsync<R>(string path, IMimeType<R> accept, QueryParameters queryParameters = null)
+        public Task<R> GetAsync<R>(string url, IMimeType<R> mimeType, QueryParameters queryParameters = null)
         {
-            return SendAsync<VoidType, R>(HttpMethod.Get, path, accept, default(VoidType), MimeTypes.None(), queryParameters);
+            return SendAsync<VoidType, R>(HttpMethod.Get, url, mimeType, default(VoidType), MimeTypes.None(), queryParameters);
         }
 
         public Task<R> PutAsync<C, R>(string path, IMimeType<R> accept, C content = default(C), IMimeType<C> contentType = null, QueryParameters queryParameters = null)
@@ -77,14 +77,14 @@ namespace SelleLio.APIClient
             return SendAsync(HttpMethod.Put, path, accept, content, contentType, queryParameters);
         }
 
-        public Task<R> PostAsync<R>(string path, IMimeType<R> accept, QueryParameters queryParameters = null)
+        public Task<R> PostAsync<R>(string url, IMimeType<R> requestMimeType, QueryParameters queryParameters = null)
         {
-            return SendAsync<VoidType, R>(HttpMethod.Post, path, accept, default(VoidType), MimeTypes.None(), queryParameters);
+            return SendAsync<VoidType, R>(HttpMethod.Post, url, requestMimeType, default(VoidType), MimeTypes.None(), queryParameters);
         }
 
-        public Task<R> PostAsync<C, R>(string path, IMimeType<R> accept, C content = default(C), IMimeType<C> contentType = null, QueryParameters queryParameters = null)
+        public Task<R> PostAsync<C, R>(string url, IMimeType<R> requestMimeType, C requestModel = default(C), IMimeType<C> responseMimeType = null, QueryParameters queryParameters = null)
         {
-            return SendAsync(HttpMethod.Post, path, accept, content, contentType, queryParameters);
+            return SendAsync(HttpMethod.Post, url, requestMimeType, requestModel, responseMimeType, queryParameters);
         }
 
         public Task<R> DeleteAsync<R>(string path, IMimeType<R> accept, QueryParameters queryParameters = null)

@@ -166,7 +166,7 @@ namespace SelleLio.Services
         private async Task<string> CreateToken()
         {
             var qp = new QueryParameters().AddEnum("tokenType", AuthTokenType.Mobile);
-            return await _apiClient.PostAsync<string>("auth/tokens", MimeTypes.Json<string>(), qp: qp);
+            return await _apiClient.PostAsync<string>("auth/tokens", MimeTypes.Json<string>(), queryParameters: qp);
         }
     }
 }

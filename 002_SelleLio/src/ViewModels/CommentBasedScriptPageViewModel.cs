@@ -1,4 +1,3 @@
-using SelleLio.CustomControls;
 using SelleLio.Events;
 using SelleLio.Helpers;
 using SelleLio.Models;

@@ -425,7 +425,7 @@ namespace SelleLio.ViewModels
                         "No");
                 }
             }
-            else if (infoModel.WarnAboutWorkingHours == AppointmentTimeWorkingHourCheckResult.NonWorkingHoursForClinicAndUser)
+            else if (infoModel.WarnAboutWorkingHours == AppointmentTimeWorkingHourCheckResult.NonWorkingHours)
             {
                 if (result == true)
                 {

@@ -287,7 +287,7 @@ namespace SelleLio.ViewModels
                     }
                     else
                     {
-                        await _activityLogger.LogActivity(DrataLorObjectName.User, DrataLorObjectAction.LoggedIn, user.Id);
+                        await _activityLogger.LogActivity(DrataLorObjectName.User, DrataLorObjectAction.LoggedIn, user.Id, 0);
 
                         // check if use Fingerprint is possible next time, Register for next time if needed
                         await PromptForBiometricsRegistration();
@@ -387,7 +387,7 @@ namespace SelleLio.ViewModels
             return !IsBusy &&
                 UserName.Length > 0 &&
                 Password.Length > 0 &&
-                (!CollectTwoFactorCode || (TwoFactorCode.Length == 6 && TwoFactorCode.ToCharArray().Any(c => Char.IsDigit(c)))) &&
+                (!CollectTwoFactorCode || (TwoFactorCode.Length == 6 && TwoFactorCode.ToCharArray().All(c => Char.IsDigit(c)))) &&
                 (!CollectTwoFactorRecoveryCode || TwoFactorRecoveryCode.Length == 8);
         }
 

@@ -162,8 +162,8 @@ namespace SelleLio.ViewModels
                 { "patient", Patient }
             };
 
-            // Any type other than MethadoneScript is logged and opened as a suboxone script.
-            if (model.Type == DrataLorObjectName.MethadoneScript)
+            // Any type other than Methadone is logged and opened as a suboxone script.
+            if (model.Type == ScriptDrugType.Methadone)
             {
                 // The view is logged before navigating, so it is recorded even if navigation then
                 // fails.

@@ -14,6 +14,21 @@ namespace SelleLio.Views {
 
     public partial class MainPage : CustomTitlePage {
 
+        private MainPage ThePage;
+        private CustomSegmentedControl viewSwitch;
+        private global::SegmentedControl.FormsPlugin.Abstractions.SegmentedControl viewSwitch2;
+        private InfiniteListView patientsListView;
+        private StackLayout searchByOptions;
+        private Picker searchByPicker;
+        private Entry nameEntry;
+        private Picker providersPicker;
+        private Picker clinicsPicker;
+        private StackLayout patientActive;
+        private ListView appointmentsListView;
+        private Picker appointmentsProvidersPicker;
+        private Picker appointmentsClinicsPicker;
+        private StackLayout unsignedScriptsListView;
+
         /// <summary>
         /// Builds the three views in one stack; only the patient list starts visible, day sheet and
         /// unsigned scripts start hidden. The busy indicator sits at 45% of width and height.
@@ -47,7 +62,7 @@ namespace SelleLio.Views {
             };
             TitleView = new OnIdiom<View> { Phone = viewSwitch, Tablet = titleSpacer };
 
-            var settingsItem = new ToolbarItem { Order = ToolbarItemOrder.Primary };
+            var settingsItem = new Xamarin.Forms.ToolbarItem { Order = ToolbarItemOrder.Primary };
             settingsItem.SetValue(MenuItem.IconProperty, (FileImageSource)"Settings");
             settingsItem.SetBinding(MenuItem.CommandProperty, "ShowSettingsCommand");
             ToolbarItems.Add(settingsItem);
@@ -162,15 +177,9 @@ namespace SelleLio.Views {
             var patientIosTemplate = new DataTemplate();
             var patientAndroidTemplate = new DataTemplate();
             var patientTemplates = new OnPlatform<DataTemplate>();
-            ((IDataTemplate)patientIosTemplate).LoadTemplate = new u {
-                parentValues = new object[] { patientIosTemplate, patientTemplates, patientsListView, mainStack, rootLayout, this },
-                root = this
-            }.LoadDataTemplate;
+            ((IDataTemplate)patientIosTemplate).LoadTemplate = CreateRecordCellWithArrow;
             patientTemplates.iOS = patientIosTemplate;
-            ((IDataTemplate)patientAndroidTemplate).LoadTemplate = new w {
-                parentValues = new object[] { patientAndroidTemplate, patientTemplates, patientsListView, mainStack, rootLayout, this },
-                root = this
-            }.LoadDataTemplate;
+            ((IDataTemplate)patientAndroidTemplate).LoadTemplate = CreateRecordCell;
             patientTemplates.Android = patientAndroidTemplate;
             patientsListView.ItemTemplate = patientTemplates;
             mainStack.Children.Add(patientsListView);
@@ -221,15 +230,9 @@ namespace SelleLio.Views {
             var appointmentIosTemplate = new DataTemplate();
             var appointmentAndroidTemplate = new DataTemplate();
             var appointmentTemplates = new OnPlatform<DataTemplate>();
-            ((IDataTemplate)appointmentIosTemplate).LoadTemplate = new x {
-                parentValues = new object[] { appointmentIosTemplate, appointmentTemplates, appointmentsListView, mainStack, rootLayout, this },
-                root = this
-            }.LoadDataTemplate;
+            ((IDataTemplate)appointmentIosTemplate).LoadTemplate = CreateEntryCell;
             appointmentTemplates.iOS = appointmentIosTemplate;
-            ((IDataTemplate)appointmentAndroidTemplate).LoadTemplate = new y {
-                parentValues = new object[] { appointmentAndroidTemplate, appointmentTemplates, appointmentsListView, mainStack, rootLayout, this },
-                root = this
-            }.LoadDataTemplate;
+            ((IDataTemplate)appointmentAndroidTemplate).LoadTemplate = CreateEntryCell;
             appointmentTemplates.Android = appointmentAndroidTemplate;
             appointmentsListView.ItemTemplate = appointmentTemplates;
             mainStack.Children.Add(appointmentsListView);
@@ -273,10 +276,7 @@ namespace SelleLio.Views {
             scriptsList.VerticalOptions = LayoutOptions.FillAndExpand;
             scriptsList.HorizontalOptions = LayoutOptions.FillAndExpand;
             var scriptTemplate = new DataTemplate();
-            ((IDataTemplate)scriptTemplate).LoadTemplate = new z {
-                parentValues = new object[] { scriptTemplate, scriptsList, unsignedScriptsListView, mainStack, rootLayout, this },
-                root = this
-            }.LoadDataTemplate;
+            ((IDataTemplate)scriptTemplate).LoadTemplate = new PatientCellTemplate { root = this }.LoadDataTemplate;
             scriptsList.ItemTemplate = scriptTemplate;
             unsignedScriptsListView.Children.Add(scriptsList);
             mainStack.Children.Add(unsignedScriptsListView);

@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace SelleLio.Events
+{
+    /// <summary>
+    /// A general script was created.
+    /// </summary>
+    public class GeneralScriptAddedEvent : PubSubEvent
+    {
+    }
+}

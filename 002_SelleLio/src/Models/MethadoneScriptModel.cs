@@ -1,0 +1,10 @@
+namespace SelleLio.Models
+{
+    public class MethadoneScriptModel : OpioidScriptModel
+    {
+        public MethadoneScriptModel()
+        {
+            Type = ScriptDrugType.Methadone;
+        }
+    }
+}

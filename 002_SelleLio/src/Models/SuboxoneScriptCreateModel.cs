@@ -1,0 +1,6 @@
+namespace SelleLio.Models
+{
+    public class SuboxoneScriptCreateModel : OpioidScriptCreateModel
+    {
+    }
+}

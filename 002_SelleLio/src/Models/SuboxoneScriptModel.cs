@@ -1,0 +1,10 @@
+namespace SelleLio.Models
+{
+    public class SuboxoneScriptModel : OpioidScriptModel
+    {
+        public SuboxoneScriptModel()
+        {
+            Type = ScriptDrugType.Suboxone;
+        }
+    }
+}

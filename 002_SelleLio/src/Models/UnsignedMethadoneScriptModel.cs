@@ -1,0 +1,10 @@
+namespace SelleLio.Models
+{
+    public class UnsignedMethadoneScriptModel : UnsignedOpioidScriptModel
+    {
+        public UnsignedMethadoneScriptModel()
+        {
+            Type = ScriptDrugType.Methadone;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace SelleLio.Models
+{
+    public class UnsignedSuboxoneScriptModel : UnsignedOpioidScriptModel
+    {
+        public UnsignedSuboxoneScriptModel()
+        {
+            Type = ScriptDrugType.Suboxone;
+        }
+    }
+}
