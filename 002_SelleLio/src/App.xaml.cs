@@ -47,9 +47,42 @@ namespace SelleLio
             containerRegistry.RegisterInstance(AuthService);
             containerRegistry.RegisterInstance(PhotoCache);
             containerRegistry.RegisterSingleton<IActivityLogger, ActivityLogger>();
+            containerRegistry.RegisterSingleton<IScriptService, ScriptService>();
+            containerRegistry.RegisterSingleton<INoteService, NoteService>();
+            containerRegistry.RegisterSingleton<IPatientService, PatientService>();
+            containerRegistry.RegisterSingleton<IAppointmentService, AppointmentService>();
+            containerRegistry.RegisterSingleton<IDaysheetService, DaysheetService>();
+            containerRegistry.RegisterSingleton<IProviderService, ProviderService>();
+            containerRegistry.RegisterSingleton<IPharmacyService, PharmacyService>();
+            containerRegistry.RegisterSingleton<IClinicService, ClinicService>();
 
             //Register each of the Views for navigation
             containerRegistry.RegisterForNavigation<LoginPage>("Login");
+            containerRegistry.RegisterForNavigation<UpdatePage>("UpdatePrompt");
+            containerRegistry.RegisterForNavigation<SelfClearingNavigationPage>("Navigation");
+            containerRegistry.RegisterForNavigation<MainPage>("Main");
+            containerRegistry.RegisterForNavigation<PatientsPage>("Index");
+            containerRegistry.RegisterForNavigation<PatientWorkspaceNoContentPage>("PatientWorkspaceNoContent");
+            containerRegistry.RegisterForNavigation<SettingsPage>("Settings");
+            containerRegistry.RegisterForNavigation<MethadoneScriptPage>("MethadoneScriptDetails");
+            containerRegistry.RegisterForNavigation<SuboxoneScriptPage>("SuboxoneScriptDetails");
+            containerRegistry.RegisterForNavigation<CancelMethadoneScriptPage>("CancelMethadoneScript");
+            containerRegistry.RegisterForNavigation<CancelSuboxoneScriptPage>("CancelSuboxoneScript");
+            containerRegistry.RegisterForNavigation<CreateGeneralScriptPage>("CreateGeneralScript");
+            containerRegistry.RegisterForNavigation<CommentBasedScriptPage>("CommentBasedDetails");
+            containerRegistry.RegisterForNavigation<MedicationBasedScriptPage>("MedicationBasedDetails");
+            containerRegistry.RegisterForNavigation<ConfirmAutoDetectedMedsPage>("ConfirmAutoDetectedMeds");
+            containerRegistry.RegisterForNavigation<QuickMedsPage>("QuickMeds");
+            containerRegistry.RegisterForNavigation<PharmacySelectionPage>("PickPharmacy");
+            containerRegistry.RegisterForNavigation<SignaturePage>("Signature");
+            containerRegistry.RegisterForNavigation<EditMedicationCommentPage>("EditMedicationComment");
+            containerRegistry.RegisterForNavigation<HTMLNotePage>("ViewHTMLNote");
+            containerRegistry.RegisterForNavigation<QuickTextPage>("QuickText");
+            containerRegistry.RegisterForNavigation<SignMethadoneScriptPage>("SignMethadoneScript");
+            containerRegistry.RegisterForNavigation<SignSuboxoneScriptPage>("SignSuboxoneScript");
+            containerRegistry.RegisterForNavigation<SignGeneralScriptPage>("SignGeneralScript");
+            containerRegistry.RegisterForNavigation<SignCommentBasedScriptPage>("SignCommentBasedScript");
+            containerRegistry.RegisterForNavigation<SignCannabinoidScriptPage>("SignCannabinoidScript");
         }
 
         protected override async void OnInitialized()

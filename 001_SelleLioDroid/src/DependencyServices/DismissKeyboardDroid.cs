@@ -3,6 +3,8 @@ using SelleLio.DependencyServices;
 using Plugin.CurrentActivity;
 using static Android.Views.InputMethods.InputMethodManager;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SelleLio.Droid.DependencyServices.DismissKeyboardDroid))]
+
 namespace SelleLio.Droid.DependencyServices
 {
     /// <summary>

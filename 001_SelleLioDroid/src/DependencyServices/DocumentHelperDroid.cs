@@ -5,6 +5,8 @@ using AndroidX.Core.Content;
 using SelleLio.DependencyServices;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SelleLio.Droid.DependencyServices.DocumentHelperDroid))]
+
 namespace SelleLio.Droid.DependencyServices
 {
     /// <summary>
@@ -68,9 +70,8 @@ namespace SelleLio.Droid.DependencyServices
             intent.SetDataAndType(path2, mimeType);
 
             intent.SetFlags(ActivityFlags.NoHistory);
-            // SetFlags replaces the flags, so only GrantReadUriPermission is left and NoHistory is
-            // lost.
-            intent.SetFlags(ActivityFlags.GrantReadUriPermission);
+            // AddFlags keeps NoHistory, so the intent carries both flags.
+            intent.AddFlags(ActivityFlags.GrantReadUriPermission);
             context.StartActivity(Intent.CreateChooser(intent, "Open with"));
         }
     }

@@ -1,6 +1,8 @@
 using System.IO;
 using SelleLio.DependencyServices;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SelleLio.Droid.DependencyServices.PhotoCacheDroid))]
+
 namespace SelleLio.Droid.DependencyServices
 {
 	/// <summary>
@@ -82,9 +84,10 @@ namespace SelleLio.Droid.DependencyServices
 
         public void Clear()
         {
-            // Deletes the folder and everything in it. The constructor does not run again, so
-            // later saves fail quietly until a new instance rebuilds the folder.
+            // Deletes the folder and everything in it, then makes it again, empty, so later saves
+            // are kept.
             Directory.Delete(GetCachePath(), true);
+            Directory.CreateDirectory(GetCachePath());
         }
     }
 }

@@ -1,8 +1,11 @@
 using Plugin.CurrentActivity;
+using SelleLio.Config;
 using SelleLio.DependencyServices;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
+
+[assembly: Xamarin.Forms.Dependency(typeof(SelleLio.Droid.DependencyServices.UpdateCheckerDroid))]
 
 namespace SelleLio.Droid.DependencyServices
 {
@@ -40,7 +43,8 @@ namespace SelleLio.Droid.DependencyServices
             // Runs on a worker thread, so the blocking HTTP call does not stall the UI.
             return Task.Run(() =>
             {
-                string url = $"https://play.google.com/store/apps/details?id={packageName}&hl=en";
+                // The store page's address ships with the app's configuration.
+                string url = Configuration.Instance.StorePageURI;
 
                 try
                 {

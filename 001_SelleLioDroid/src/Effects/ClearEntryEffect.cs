@@ -7,6 +7,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using View = Android.Views.View;
 
+[assembly: ResolutionGroupName("SelleLio")]
+[assembly: ExportEffect(typeof(SelleLio.Droid.Effects.ClearEntryEffect), nameof(SelleLio.Droid.Effects.ClearEntryEffect))]
+
 namespace SelleLio.Droid.Effects
 {
     /// <summary>

@@ -1,5 +1,8 @@
 using Android.Content;
+using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(SelleLio.Custom.CustomScrollView), typeof(SelleLio.Droid.Renderers.CustomScrollViewRenderer))]
 
 namespace SelleLio.Droid.Renderers
 {

@@ -6,6 +6,8 @@ using Xamarin.Forms.Platform.Android;
 using SwitchCellRenderer = Xamarin.Forms.Platform.Android.SwitchCellRenderer;
 using View = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(SelleLio.Custom.CustomSwitchCell), typeof(SelleLio.Droid.Renderers.CustomSwitchCellRenderer))]
+
 namespace SelleLio.Droid.Renderers
 {
     public class CustomSwitchCellRenderer : SwitchCellRenderer

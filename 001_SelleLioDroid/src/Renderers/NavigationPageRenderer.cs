@@ -4,6 +4,8 @@ using AndroidX.AppCompat.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(NavigationPage), typeof(SelleLio.Droid.Renderers.NavigationPageRenderer))]
+
 namespace SelleLio.Droid.Renderers
 {
     /// <summary>

@@ -4,6 +4,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using SelleLio.Custom;
 
+[assembly: ExportRenderer(typeof(SmartEditor), typeof(SelleLio.Droid.Renderers.SmartEditorRenderer))]
+
 namespace SelleLio.Droid.Renderers
 {
     /// <summary>

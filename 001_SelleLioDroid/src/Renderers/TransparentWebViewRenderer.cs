@@ -3,6 +3,8 @@ using Android.Graphics;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(WebView), typeof(SelleLio.Droid.Renderers.TransparentWebViewRenderer))]
+
 namespace SelleLio.Droid.Renderers
 {
     /// <summary>
