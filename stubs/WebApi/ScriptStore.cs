@@ -37,7 +37,7 @@ namespace WebApi
         {
             foreach (var script in Scripts)
             {
-                script.CreatedDate = DateTime.Today.AddDays(script.CreatedDaysFromToday ?? script.StartDaysFromToday).AddHours(10);
+                script.CreatedDate = DateTime.Today.AddDays(script.CreatedDaysFromToday ?? Math.Min(0, script.StartDaysFromToday)).AddHours(10 + script.Id % 7);
                 script.StartDate = DateTime.Today.AddDays(script.StartDaysFromToday);
                 script.EndDate = script.StartDate.AddDays(Math.Max(1, script.Days) - 1);
                 script.ScriptKey ??= KeyPrefix(script.Type) + (1000 + script.Id);

@@ -2,7 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Plugin.Fingerprint;
+using Plugin.Fingerprint.Abstractions;
+using SelleLio.Config;
 using SelleLio.Droid;
+using SelleLio.Helpers;
+using SelleLio.Services;
+using SelleLio.Views;
+using WebApi;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
@@ -19,11 +27,34 @@ namespace SelleLio.Tests
         public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
 
         /// <summary>
-        /// Starts the app through MainActivity, as Android does, and waits for its first page.
+        /// Starts the server replacement once, on a free port, and points the app's setting at it
+        /// before the app reads it.
         /// </summary>
-        public static MainActivity Start()
+        static Driver()
+        {
+            WebApiServer.Start();
+            var configuration = Configuration.Instance;
+            configuration.APIServerURI = WebApiServer.BaseAddress;
+            configuration.ResetPasswordPageURI = WebApiServer.BaseAddress + "reset-password";
+            configuration.StorePageURI = WebApiServer.BaseAddress + "store/details?id=com.example.SelleLio";
+        }
+
+        /// <summary>
+        /// Starts the app through MainActivity, as Android does, on a freshly installed device
+        /// (no saved settings or credentials) unless <paramref name="keepDevice"/>.
+        /// </summary>
+        public static MainActivity Start(bool keepDevice = false)
         {
             Screen.Answers.Clear();
+            Screen.Alerts.Clear();
+            new UserService(null).ResetLoggedInUser();
+            if (!keepDevice)
+            {
+                Settings.RestoreDefaults();
+                SecureStorage.Remove("com.syrilio.SelleLio");
+                CrossFingerprint.AuthenticationStatus = FingerprintAuthenticationResultStatus.Succeeded;
+                Device.SetIdiom(TargetIdiom.Phone);
+            }
             var activity = new MainActivity();
             activity.Create(null);
             return activity;
@@ -54,7 +85,11 @@ namespace SelleLio.Tests
 
         public static IEnumerable<Element> Descendants(Element element)
         {
-            foreach (var child in ((IElementController)element).LogicalChildren)
+            var children = element is TableView table
+                ? table.Root.SelectMany(section => section).Cast<Element>()
+                : element is ListView list && list.Header is Element header ? new[] { header }
+                : ((IElementController)element).LogicalChildren;
+            foreach (var child in children)
             {
                 yield return child;
                 foreach (var descendant in Descendants(child))
@@ -67,6 +102,22 @@ namespace SelleLio.Tests
         public static T Find<T>(Page page, Func<T, bool> match = null) where T : Element
         {
             return Descendants(page).OfType<T>().First(e => match == null || match(e));
+        }
+
+        /// <summary>
+        /// Starts the app and signs in with user name and password, answering the biometrics
+        /// prompt with <paramref name="biometrics"/>.
+        /// </summary>
+        public static LoginPage SignIn(string userName, string password = "Passw0rd!", string biometrics = "No")
+        {
+            Start();
+            var login = WaitFor<LoginPage>();
+            WaitUntil(() => login.FindByName<Entry>("txtUserName").IsEnabled, "the credential form");
+            login.FindByName<Entry>("txtUserName").Text = userName;
+            login.FindByName<Entry>("txtPassword").Text = password;
+            Answer(biometrics);
+            Tap(Button(login, "Login"));
+            return login;
         }
 
         public static Button Button(Page page, string text) => Find<Button>(page, b => b.Text == text);

@@ -1,6 +1,10 @@
+using System.Linq;
 using SelleLio.ViewModels;
 using SelleLio.Views;
+using WebApi;
+using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 using static SelleLio.Tests.Driver;
 
@@ -22,6 +26,105 @@ namespace SelleLio.Tests
 
             login.FindByName<Entry>("txtUserName").Text = "doctor";
             Assert.True(loginButton.IsEnabled);
+        }
+
+        [Fact]
+        public void NewerStoreVersionPromptsForTheUpdateAndOpensTheStore()
+        {
+            WebApiServer.Store.StoreVersion = "1.1.0";
+            try
+            {
+                Start();
+                var update = WaitFor<UpdatePage>();
+                Tap(Button(update, "Update Now"));
+                WaitUntil(() => Launcher.Opened.Any(uri => uri == "market://details?id=com.example.SelleLio"), "the store");
+            }
+            finally
+            {
+                WebApiServer.Store.StoreVersion = "1.0.0";
+            }
+        }
+
+        [Fact]
+        public void PasswordSignInOpensTheMainPageAndLogsTheActivity()
+        {
+            SignIn("amorgan");
+            WaitFor<MainPage>();
+            Assert.Contains(WebApiServer.Store.ActivityLog, a => a.UserId == 1 && a.Action == "LoggedIn");
+        }
+
+        [Fact]
+        public void WrongPasswordShowsLoginFailure()
+        {
+            SignIn("amorgan", "wrong");
+            WaitForAlert("Login failure");
+            Assert.IsType<LoginPage>(Top);
+        }
+
+        [Fact]
+        public void UserWithoutMobileAccessIsRefused()
+        {
+            SignIn("cnurse");
+            WaitForAlert("Permission Error");
+            Assert.IsType<LoginPage>(Top);
+        }
+
+        [Fact]
+        public void TwoFactorUserIsAskedForTheCodeThenSignsInWithIt()
+        {
+            var login = SignIn("bcarter");
+            var code = login.FindByName<Entry>("txtTwoFactorCode");
+            WaitUntil(() => code.IsVisible, "the two-factor code");
+            code.Text = "24681a";
+            Assert.False(Button(login, "Login").IsEnabled);
+            code.Text = "246810";
+            Answer("No");
+            Tap(Button(login, "Login"));
+            WaitFor<MainPage>();
+        }
+
+        [Fact]
+        public void WrongTwoFactorCodeShowsLoginFailure()
+        {
+            var login = SignIn("bcarter");
+            var code = login.FindByName<Entry>("txtTwoFactorCode");
+            WaitUntil(() => code.IsVisible, "the two-factor code");
+            code.Text = "111111";
+            Tap(Button(login, "Login"));
+            WaitForAlert("Login failure");
+        }
+
+        [Fact]
+        public void RecoveryCodeSignsIn()
+        {
+            var login = SignIn("bcarter");
+            WaitUntil(() => login.FindByName<Entry>("txtTwoFactorCode").IsVisible, "the two-factor code");
+            ((LoginPageViewModel)login.BindingContext).UseRecoveryCodeCommand.Execute();
+            login.FindByName<Entry>("txtTwoFactorRecoveryCode").Text = "RC4T8W1Z";
+            Answer("No");
+            Tap(Button(login, "Login"));
+            WaitFor<MainPage>();
+        }
+
+        [Fact]
+        public void OptingInToBiometricsSignsInWithTheTokenAtTheNextStart()
+        {
+            SignIn("amorgan", biometrics: "Yes");
+            WaitFor<MainPage>();
+            WaitUntil(() => WebApiServer.Store.Tokens.ContainsValue(1), "the saved token");
+
+            Start(keepDevice: true);
+            WaitFor<MainPage>();
+        }
+
+        [Fact]
+        public void ForgotPasswordOpensTheResetPage()
+        {
+            Start();
+            var login = WaitFor<LoginPage>();
+            var link = Find<Label>(login, l => l.Text == "Forgot password?");
+            ((TapGestureRecognizer)link.GestureRecognizers[0]).Command.Execute(null);
+            WaitUntil(() => Launcher.Opened.Any(uri => uri.EndsWith("reset-password")), "the reset page");
         }
     }
 }
