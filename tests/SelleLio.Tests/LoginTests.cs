@@ -21,6 +21,7 @@ namespace SelleLio.Tests
 
             var loginButton = Button(login, "Login");
             WaitUntil(() => login.FindByName<Entry>("txtUserName").IsEnabled, "the credential form");
+            Assert.True(login.FindByName<Entry>("txtUserName").IsVisible);
             login.FindByName<Entry>("txtPassword").Text = "secret";
             Assert.False(loginButton.IsEnabled);
 
