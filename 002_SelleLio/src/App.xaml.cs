@@ -83,6 +83,7 @@ namespace SelleLio
             containerRegistry.RegisterForNavigation<SignGeneralScriptPage>("SignGeneralScript");
             containerRegistry.RegisterForNavigation<SignCommentBasedScriptPage>("SignCommentBasedScript");
             containerRegistry.RegisterForNavigation<SignCannabinoidScriptPage>("SignCannabinoidScript");
+            containerRegistry.RegisterForNavigation<CreateAppointmentPage>("CreateAppointment");
         }
 
         protected override async void OnInitialized()

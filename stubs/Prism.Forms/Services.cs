@@ -27,7 +27,7 @@ namespace Prism.Services
         public Task<bool> DisplayAlertAsync(string title, string message, string acceptButton, string cancelButton)
         {
             var arguments = new AlertArguments(title, message, acceptButton, cancelButton);
-            MessagingCenter.Send(Top(), Page.AlertSignalName, arguments);
+            Send(Page.AlertSignalName, arguments, () => arguments.SetResult(false));
             return arguments.Result.Task;
         }
 
@@ -39,13 +39,22 @@ namespace Prism.Services
         public Task<string> DisplayActionSheetAsync(string title, string cancelButton, string destroyButton, params string[] otherButtons)
         {
             var arguments = new ActionSheetArguments(title, cancelButton, destroyButton, otherButtons);
-            MessagingCenter.Send(Top(), Page.ActionSheetSignalName, arguments);
+            Send(Page.ActionSheetSignalName, arguments, () => arguments.SetResult(cancelButton));
             return arguments.Result.Task;
         }
 
-        private static Page Top()
+        /// <summary>
+        /// With no page shown (the app is being replaced), the dialog is answered as its cancel button.
+        /// </summary>
+        private static void Send<TArguments>(string signal, TArguments arguments, Action cancel) where TArguments : class
         {
-            return PageNavigationService.TopPage() ?? throw new InvalidOperationException("No page is shown to display a dialog on.");
+            var page = PageNavigationService.TopPage();
+            if (page == null)
+            {
+                cancel();
+                return;
+            }
+            MessagingCenter.Send(page, signal, arguments);
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stands in for the clinic's web API, which cannot be had here: patient search, and (further down)
-// the patient, the dashboard, the photo, notes and quick texts.
+// Stands in for the clinic's web API, which cannot be had here: patient search (the other patient
+// routes are in PatientRecordRoutes.cs).
 using SelleLio.Models;
 
 namespace WebApi

@@ -63,6 +63,7 @@ namespace WebApi
             PatientRoutes.Map(app);
             AppointmentRoutes.Map(app);
             ScriptRoutes.Map(app);
+            app.MapFallback((HttpContext context) => Wire.Error(404, "No such route: " + context.Request.Method + " " + context.Request.Path));
 
             app.StartAsync().GetAwaiter().GetResult();
             var address = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();

@@ -16,7 +16,7 @@ namespace SelleLio.Tests
             SignIn("amorgan");
             page = WaitFor<MainPage>();
             var viewModel = (MainPageViewModel)page.BindingContext;
-            WaitUntil(() => viewModel.Patients.Count > 0, "the first patients");
+            WaitUntil(() => viewModel.NumberOfRecordsLabel != null, "the first patients");
             return viewModel;
         }
 

@@ -4,8 +4,10 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Prism.Commands;
+using Prism.Events;
 using Prism.Navigation;
 using Prism.Services;
+using SelleLio.Events;
 using SelleLio.Helpers;
 using SelleLio.Models;
 using SelleLio.Services;
@@ -21,6 +23,8 @@ namespace SelleLio.ViewModels
         private readonly IProviderService _providerService;
         private readonly IClinicService _clinicService;
         private readonly IUserService _userService;
+        private readonly IDaysheetService _daysheetService;
+        private readonly IAppointmentService _appointmentService;
 
         private PatientSearchFilter _selectedPatientFilter;
         private string _patientSearchFilterPlaceholder;
@@ -31,10 +35,25 @@ namespace SelleLio.ViewModels
         private bool _isRefreshing;
         private string _numberOfRecordsLabel;
         private int _patientCount;
+        private ProviderModel _selectedAppointmentProvider;
+        private UserClinicModel _selectedAppointmentClinic;
+        private DateTime _date = DateTime.Today;
+        private WaitingRoomGroup _appointmentGroup = WaitingRoomGroup.All;
+        private bool _isRefreshingAppointments;
+        private string _numberOfAppointmentsLabel;
 
         public ObservableCollection<PatientModel> Patients { get; } = new ObservableCollection<PatientModel>();
         public ObservableCollection<ProviderModel> Providers { get; } = new ObservableCollection<ProviderModel>();
         public ObservableCollection<UserClinicModel> Clinics { get; } = new ObservableCollection<UserClinicModel>();
+
+        public ObservableCollection<AppointmentModel> Appointments { get; } = new ObservableCollection<AppointmentModel>();
+        public ObservableCollection<ProviderModel> AppointmentProviders { get; } = new ObservableCollection<ProviderModel>();
+        public ObservableCollection<UserClinicModel> AppointmentClinics { get; } = new ObservableCollection<UserClinicModel>();
+
+        /// <summary>
+        /// The appointment groups, in the order of WaitingRoomGroup.
+        /// </summary>
+        public List<string> AppointmentTypes { get; } = new List<string> { "All", "Uncompleted", "In Facility" };
 
         public List<PatientSearchFilter> SelectSearchFilterList { get; } = new List<PatientSearchFilter>
         {
@@ -92,6 +111,42 @@ namespace SelleLio.ViewModels
             set => SetProperty(ref _numberOfRecordsLabel, value);
         }
 
+        public ProviderModel SelectedAppointmentProvider
+        {
+            get => _selectedAppointmentProvider;
+            set => SetProperty(ref _selectedAppointmentProvider, value, LoadAppointments);
+        }
+
+        public UserClinicModel SelectedAppointmentClinic
+        {
+            get => _selectedAppointmentClinic;
+            set => SetProperty(ref _selectedAppointmentClinic, value, LoadAppointments);
+        }
+
+        public DateTime Date
+        {
+            get => _date;
+            set => SetProperty(ref _date, value, LoadAppointments);
+        }
+
+        public WaitingRoomGroup AppointmentGroup
+        {
+            get => _appointmentGroup;
+            set => SetProperty(ref _appointmentGroup, value, LoadAppointments);
+        }
+
+        public bool IsRefreshingAppointments
+        {
+            get => _isRefreshingAppointments;
+            set => SetProperty(ref _isRefreshingAppointments, value);
+        }
+
+        public string NumberOfAppointmentsLabel
+        {
+            get => _numberOfAppointmentsLabel;
+            set => SetProperty(ref _numberOfAppointmentsLabel, value);
+        }
+
         /// <summary>
         /// The signed-in user; the page reads its permissions.
         /// </summary>
@@ -109,15 +164,20 @@ namespace SelleLio.ViewModels
         public DelegateCommand<PatientModel> ShowPatientCommand { get; }
         public DelegateCommand<AppointmentModel> ShowAppointmentPatientCommand { get; }
         public DelegateCommand<UnsignedScriptModel> ShowScriptCommand { get; }
+        public DelegateCommand RefreshAppointmentsCommand { get; }
+        public DelegateCommand<AppointmentModel> DisplayOptionsCommand { get; }
 
         public MainPageViewModel(INavigationService navigationService, IPageDialogService dialogService, IActivityLogger activityLogger,
-            IPatientService patientService, IProviderService providerService, IClinicService clinicService, IUserService userService)
+            IPatientService patientService, IProviderService providerService, IClinicService clinicService, IUserService userService,
+            IDaysheetService daysheetService, IAppointmentService appointmentService, IEventAggregator eventAggregator)
             : base(navigationService, dialogService, activityLogger)
         {
             _patientService = patientService;
             _providerService = providerService;
             _clinicService = clinicService;
             _userService = userService;
+            _daysheetService = daysheetService;
+            _appointmentService = appointmentService;
 
             SelectedPatientFilter = SelectSearchFilterList[0];
             SearchPatientCommand = new DelegateCommand(async () => await SearchPatients(), () => true);
@@ -125,7 +185,12 @@ namespace SelleLio.ViewModels
             LoadMorePatientsCommand = new DelegateCommand(async () => await LoadMorePatients(), () => true);
             ShowSettingsCommand = new DelegateCommand(ShowSettings, () => true);
             ShowPatientCommand = new DelegateCommand<PatientModel>(ShowPatient, patient => patient != null);
-            ShowAppointmentPatientCommand = new DelegateCommand<AppointmentModel>(appointment => { }, appointment => false);
+            ShowAppointmentPatientCommand = new DelegateCommand<AppointmentModel>(ShowAppointmentPatient, appointment => appointment != null);
+            RefreshAppointmentsCommand = new DelegateCommand(LoadAppointments, () => true);
+            DisplayOptionsCommand = new DelegateCommand<AppointmentModel>(DisplayOptions, appointment => appointment != null);
+
+            // A new appointment may belong on the day sheet shown.
+            eventAggregator.GetEvent<AppointmentCreatedEvent>().Subscribe(LoadAppointments);
             ShowScriptCommand = new DelegateCommand<UnsignedScriptModel>(script => { }, script => false);
         }
 
@@ -144,6 +209,17 @@ namespace SelleLio.ViewModels
                 Clinics.Add(new UserClinicModel { ClinicName = "All Clinics" });
                 Clinics.AddRange(await _clinicService.GetClinics());
                 SelectedClinic = Clinics[0];
+
+                if (User.Permissions.CanViewPatientAppointments)
+                {
+                    AppointmentProviders.AddRange(Providers);
+                    AppointmentClinics.AddRange(Clinics);
+                    _selectedAppointmentProvider = AppointmentProviders[0];
+                    _selectedAppointmentClinic = AppointmentClinics[0];
+                    RaisePropertyChanged(nameof(SelectedAppointmentProvider));
+                    RaisePropertyChanged(nameof(SelectedAppointmentClinic));
+                    LoadAppointments();
+                }
             }
             catch (Exception ex)
             {
@@ -211,6 +287,104 @@ namespace SelleLio.ViewModels
         private async void ShowSettings()
         {
             await _navigationService.NavigateAsync("Settings", new NavigationParameters { { SettingsPageViewModel.ModalParamName, false } });
+        }
+
+        /// <summary>
+        /// The statuses each appointment group shows.
+        /// </summary>
+        private static readonly Dictionary<WaitingRoomGroup, List<AppointmentStatus>> GroupStatuses = new Dictionary<WaitingRoomGroup, List<AppointmentStatus>>
+        {
+            { WaitingRoomGroup.All, Enum.GetValues(typeof(AppointmentStatus)).Cast<AppointmentStatus>().ToList() },
+            { WaitingRoomGroup.Uncompleted, new List<AppointmentStatus> { AppointmentStatus.Scheduled, AppointmentStatus.Waiting, AppointmentStatus.WithStaff, AppointmentStatus.WithProvider } },
+            { WaitingRoomGroup.InFacility, new List<AppointmentStatus> { AppointmentStatus.Waiting, AppointmentStatus.WithStaff, AppointmentStatus.WithProvider } }
+        };
+
+        private async void LoadAppointments()
+        {
+            if (SelectedAppointmentProvider == null || SelectedAppointmentClinic == null)
+            {
+                return;
+            }
+
+            try
+            {
+                IsRefreshingAppointments = true;
+                var appointments = await _daysheetService.GetAppointments(new AppointmentsSearchCriteria
+                {
+                    Date = Date,
+                    Provider = SelectedAppointmentProvider,
+                    Clinic = SelectedAppointmentClinic,
+                    AppointmentStatuses = GroupStatuses[AppointmentGroup]
+                });
+                Appointments.Clear();
+                Appointments.AddRange(appointments.OrderBy(a => a.ScheduledDateTime));
+                NumberOfAppointmentsLabel = string.Format("{0} appointments", Appointments.Count);
+            }
+            catch (Exception ex)
+            {
+                await _dialogService.DisplayAlertAsync("Error", ex.Message, "OK");
+            }
+            finally
+            {
+                IsRefreshingAppointments = false;
+            }
+        }
+
+        private const string CheckIn = "Check In";
+        private const string CheckOut = "Check Out";
+        private const string NewAppointment = "New Appointment";
+
+        /// <summary>
+        /// Offers what the appointment allows, and a new appointment for its patient.
+        /// </summary>
+        private async void DisplayOptions(AppointmentModel appointment)
+        {
+            var options = new List<string>();
+            if (appointment.CanCheckIn)
+            {
+                options.Add(CheckIn);
+            }
+            if (appointment.CanCheckOut)
+            {
+                options.Add(CheckOut);
+            }
+            options.Add(NewAppointment);
+
+            try
+            {
+                switch (await _dialogService.DisplayActionSheetAsync(appointment.PatientName, "Cancel", null, options.ToArray()))
+                {
+                    case CheckIn:
+                        await _appointmentService.CheckInAppointment(appointment);
+                        LoadAppointments();
+                        break;
+                    case CheckOut:
+                        await _appointmentService.CheckOutAppointment(appointment);
+                        LoadAppointments();
+                        break;
+                    case NewAppointment:
+                        await _navigationService.NavigateAsync("Navigation/CreateAppointment",
+                            new NavigationParameters { { CreateAppointmentPageViewModel.PatientModelParamName, await _patientService.GetPatient(appointment.PatientId) } },
+                            useModalNavigation: true);
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                await _dialogService.DisplayAlertAsync("Error", ex.Message, "OK");
+            }
+        }
+
+        private async void ShowAppointmentPatient(AppointmentModel appointment)
+        {
+            try
+            {
+                ShowPatient(await _patientService.GetPatient(appointment.PatientId));
+            }
+            catch (Exception ex)
+            {
+                await _dialogService.DisplayAlertAsync("Error", ex.Message, "OK");
+            }
         }
 
         private async void ShowPatient(PatientModel patient)

@@ -51,6 +51,12 @@ namespace SelleLio.Views
 				controlIndex = viewSwitch.SelectedSegment;
 			}
 
+			// Without the day-sheet segment, the segments after it sit one place lower.
+			if (controlIndex > 0 && ViewModel.User?.Permissions.CanViewPatientAppointments == false)
+			{
+				controlIndex++;
+			}
+
 			// Each known index shows exactly one of the three lists. Any other index leaves
 			// visibility as it was.
 			switch (controlIndex)

@@ -1,0 +1,120 @@
+using System;
+using System.Linq;
+using SelleLio.Models;
+using SelleLio.ViewModels;
+using SelleLio.Views;
+using WebApi;
+using Xamarin.Forms;
+using Xunit;
+using static SelleLio.Tests.Driver;
+
+namespace SelleLio.Tests
+{
+    public class DaySheetTests
+    {
+        static MainPageViewModel DaySheet(out MainPage page, string userName = "amorgan")
+        {
+            SignIn(userName);
+            page = WaitFor<MainPage>();
+            var viewModel = (MainPageViewModel)page.BindingContext;
+            WaitUntil(() => viewModel.NumberOfRecordsLabel != null, "the main page to load");
+            return viewModel;
+        }
+
+        static SegmentedControl.FormsPlugin.Abstractions.SegmentedControl Switch(MainPage page) =>
+            (SegmentedControl.FormsPlugin.Abstractions.SegmentedControl)((CustomTitlePage)page).TitleView;
+
+        [Fact]
+        public void DaySheetListsTodaysAppointmentsByGroup()
+        {
+            var viewModel = DaySheet(out var page);
+            Switch(page).SelectedSegment = 1;
+            int all = WebApiServer.Store.Appointments.Count(a => a.ScheduledDateTime.Date == DateTime.Today && a.PatientId > 0);
+            WaitUntil(() => viewModel.Appointments.Count == all, "today's appointments");
+            Assert.True(Find<ListView>(page, l => l.ItemsSource == viewModel.Appointments).IsVisible);
+
+            viewModel.AppointmentGroup = WaitingRoomGroup.InFacility;
+            WaitUntil(() => viewModel.Appointments.Count < all, "the in-facility group");
+            Assert.All(viewModel.Appointments, a => Assert.Contains(a.Status, new[] { AppointmentStatus.Waiting, AppointmentStatus.WithStaff, AppointmentStatus.WithProvider }));
+        }
+
+        [Fact]
+        public void AppointmentIsCheckedInThenOut()
+        {
+            var viewModel = DaySheet(out var page);
+            WaitUntil(() => viewModel.Appointments.Any(a => a.CanCheckIn), "an appointment to check in");
+            int id = viewModel.Appointments.First(a => a.CanCheckIn).Id;
+
+            Answer("Check In");
+            viewModel.DisplayOptionsCommand.Execute(viewModel.Appointments.First(a => a.Id == id));
+            WaitUntil(() => viewModel.Appointments.Any(a => a.Id == id && a.CanCheckOut), "the checked-in appointment");
+
+            Answer("Check Out");
+            viewModel.DisplayOptionsCommand.Execute(viewModel.Appointments.First(a => a.Id == id));
+            WaitUntil(() => WebApiServer.Store.Appointments.First(a => a.Id == id).Status == AppointmentStatus.CheckedOut, "the check-out");
+        }
+
+        static CreateAppointmentPageViewModel OpenNewAppointment(MainPageViewModel viewModel)
+        {
+            WaitUntil(() => viewModel.Appointments.Count > 0, "today's appointments");
+            Answer("New Appointment");
+            viewModel.DisplayOptionsCommand.Execute(viewModel.Appointments[0]);
+            var form = (CreateAppointmentPageViewModel)WaitFor<CreateAppointmentPage>().BindingContext;
+            WaitUntil(() => form.AppointmentType != null && form.Clinic != null, "the prefilled form");
+            return form;
+        }
+
+        [Fact]
+        public void NewAppointmentIsSavedAfterItsWarningsAreAccepted()
+        {
+            var viewModel = DaySheet(out _);
+            var form = OpenNewAppointment(viewModel);
+            int before = WebApiServer.Store.Appointments.Count;
+            form.ScheduleDate = DateTime.Today.AddDays(-1);
+            for (int i = 0; i < 4; i++)
+            {
+                Answer("Yes");
+            }
+            Tap(Top, "Save");
+            WaitFor<MainPage>();
+            Assert.Equal(before + 1, WebApiServer.Store.Appointments.Count);
+            Assert.Contains(Xamarin.Forms.Platform.Android.Screen.Alerts, a => a.Contains("in the past"));
+        }
+
+        [Fact]
+        public void WarningAnsweredNoStopsTheSave()
+        {
+            var viewModel = DaySheet(out _);
+            var form = OpenNewAppointment(viewModel);
+            int before = WebApiServer.Store.Appointments.Count;
+            form.ScheduleDate = DateTime.Today.AddDays(-1);
+            Answer("No");
+            Tap(Top, "Save");
+            WaitForAlert("in the past");
+            WaitUntil(() => !form.IsBusy, "the save to stop");
+            Assert.IsType<CreateAppointmentPage>(Top);
+            Assert.Equal(before, WebApiServer.Store.Appointments.Count);
+        }
+
+        [Fact]
+        public void DismissingTheFormAsksFirst()
+        {
+            var viewModel = DaySheet(out _);
+            OpenNewAppointment(viewModel);
+            Answer("Yes");
+            Tap(Top, "Cancel");
+            WaitFor<MainPage>();
+        }
+
+        [Fact]
+        public void WithoutAppointmentPermissionUnsignedStillOpensTheUnsignedList()
+        {
+            var viewModel = DaySheet(out var page, "dclerk");
+            var segments = Switch(page);
+            WaitUntil(() => segments.Children.Count == 2, "the day sheet segment to go");
+            segments.SelectedSegment = 1;
+            Assert.False(Find<ListView>(page, l => l.ItemsSource == viewModel.Appointments).IsVisible);
+            Assert.False(Find<ListView>(page, l => l.ItemsSource == viewModel.Patients).IsVisible);
+        }
+    }
+}
