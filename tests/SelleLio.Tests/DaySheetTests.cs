@@ -42,23 +42,22 @@ namespace SelleLio.Tests
         public void AppointmentIsCheckedInThenOut()
         {
             var viewModel = DaySheet(out var page);
-            WaitUntil(() => viewModel.Appointments.Any(a => a.CanCheckIn), "an appointment to check in");
-            int id = viewModel.Appointments.First(a => a.CanCheckIn).Id;
+            int id = WaitFor(() => viewModel.Appointments.FirstOrDefault(a => a.CanCheckIn), "an appointment to check in").Id;
 
             Answer("Check In");
-            viewModel.DisplayOptionsCommand.Execute(viewModel.Appointments.First(a => a.Id == id));
-            WaitUntil(() => viewModel.Appointments.Any(a => a.Id == id && a.CanCheckOut), "the checked-in appointment");
+            viewModel.DisplayOptionsCommand.Execute(WaitFor(() => viewModel.Appointments.FirstOrDefault(a => a.Id == id), "the appointment"));
+            var checkedIn = WaitFor(() => viewModel.Appointments.FirstOrDefault(a => a.Id == id && a.CanCheckOut), "the checked-in appointment");
 
             Answer("Check Out");
-            viewModel.DisplayOptionsCommand.Execute(viewModel.Appointments.First(a => a.Id == id));
+            viewModel.DisplayOptionsCommand.Execute(checkedIn);
             WaitUntil(() => WebApiServer.Store.Appointments.First(a => a.Id == id).Status == AppointmentStatus.CheckedOut, "the check-out");
         }
 
         static CreateAppointmentPageViewModel OpenNewAppointment(MainPageViewModel viewModel)
         {
-            WaitUntil(() => viewModel.Appointments.Count > 0, "today's appointments");
+            var appointment = WaitFor(() => viewModel.Appointments.FirstOrDefault(), "today's appointments");
             Answer("New Appointment");
-            viewModel.DisplayOptionsCommand.Execute(viewModel.Appointments[0]);
+            viewModel.DisplayOptionsCommand.Execute(appointment);
             var form = (CreateAppointmentPageViewModel)WaitFor<CreateAppointmentPage>().BindingContext;
             WaitUntil(() => form.AppointmentType != null && form.Clinic != null, "the prefilled form");
             return form;

@@ -70,11 +70,28 @@ namespace SelleLio.Tests
             return (T)Screen.WaitFor(page => page is T, Timeout) ?? throw new Exception($"{typeof(T).Name} never came on top; on top: {Top?.GetType().Name}");
         }
 
-        public static void WaitUntil(Func<bool> condition, string what)
+        public static void WaitUntil(Func<bool> condition, string what) => WaitFor(() => condition() ? what : null, what);
+
+        /// <summary>
+        /// Waits until <paramref name="find"/> returns something; a list the app changes while it is read is read again.
+        /// </summary>
+        public static T WaitFor<T>(Func<T> find, string what) where T : class
         {
             var end = DateTime.Now + Timeout;
-            while (!condition())
+            while (true)
             {
+                T found = null;
+                try
+                {
+                    found = find();
+                }
+                catch (InvalidOperationException)
+                {
+                }
+                if (found != null)
+                {
+                    return found;
+                }
                 if (DateTime.Now > end)
                 {
                     throw new Exception("Timed out waiting for " + what + "; on top: " + Top?.GetType().Name + "; alerts: " + string.Join(" / ", Screen.Alerts));
