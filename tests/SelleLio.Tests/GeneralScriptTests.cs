@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Prism.Navigation;
 using SelleLio.Custom;
@@ -59,6 +60,17 @@ namespace SelleLio.Tests
             return confirm;
         }
 
+        /// <summary>
+        /// Confirms the new script; the list reloads on the way back and again half a second after the created event.
+        /// </summary>
+        static GeneralScriptModel Confirm(GeneralScriptsPageViewModel tab, string medication)
+        {
+            var confirmed = DateTime.Now;
+            Tap(Top, "Confirm");
+            WaitUntil(() => DateTime.Now > confirmed.AddSeconds(1) && !tab.IsBusy, "the reloads");
+            return (GeneralScriptModel)WaitFor(() => tab.Scripts.FirstOrDefault(s => s.Overview.Contains(medication)), "the new script");
+        }
+
         static T Row<T>(int index) where T : Element =>
             Descendants(((ViewCell)Find<ListView>(Top).TemplatedItems[index]).View).OfType<T>().First();
 
@@ -72,6 +84,7 @@ namespace SelleLio.Tests
             Assert.DoesNotContain(tab.Scripts, s => s.Id == 13);
             Tap(Button(page, "Load all"));
             WaitFor(() => tab.Scripts.FirstOrDefault(s => s.Id == 13), "the old cancelled script");
+            WaitUntil(() => !tab.IsBusy, "the list to settle");
             Tap(page, null);
             WaitUntil(() => !tab.IsRefreshing && tab.Scripts.Any() && tab.Scripts.All(s => s.Id != 13), "the refreshed list");
         }
@@ -94,8 +107,7 @@ namespace SelleLio.Tests
             Assert.Contains(WebApiServer.Store.MedicationComments, c => c.PatientID == 103 && c.MedicationID == 5);
 
             Row<Switch>(0).IsToggled = true;
-            Tap(Top, "Confirm");
-            var created = (GeneralScriptModel)WaitFor(() => tab.Scripts.FirstOrDefault(s => s.Overview.Contains("Gabapentin")), "the new script in the list");
+            var created = Confirm(tab, "Gabapentin");
             Assert.False(created.IsCommentBased);
             Assert.True(created.PatientMedicationCommentExist);
         }
@@ -133,9 +145,8 @@ namespace SelleLio.Tests
             Tap(Top, "Save");
             WaitUntil(() => form.ShowSignature && !form.ShowAutoSignString, "the drawn signature");
 
-            var confirm = Save("Lisinopril 10 mg once daily");
-            Tap(Top, "Confirm");
-            var created = WaitFor(() => tab.Scripts.FirstOrDefault(s => s.Overview.Contains("Lisinopril")), "the new script");
+            Save("Lisinopril 10 mg once daily");
+            var created = Confirm(tab, "Lisinopril");
             Assert.Equal(3, Stored(created.Id).PharmacyId);
             Assert.Equal(form.Signature, Stored(created.Id).Signature);
         }
