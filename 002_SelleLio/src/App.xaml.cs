@@ -78,6 +78,8 @@ namespace SelleLio
             containerRegistry.RegisterForNavigation<EditMedicationCommentPage>("EditMedicationComment");
             containerRegistry.RegisterForNavigation<HTMLNotePage>("ViewHTMLNote");
             containerRegistry.RegisterForNavigation<QuickTextPage>("QuickText");
+            containerRegistry.RegisterForNavigation<CreateTextNotePage>("CreateTextNote");
+            containerRegistry.RegisterForNavigation<PatientWorkspacePage>("PatientWorkspace");
             containerRegistry.RegisterForNavigation<SignMethadoneScriptPage>("SignMethadoneScript");
             containerRegistry.RegisterForNavigation<SignSuboxoneScriptPage>("SignSuboxoneScript");
             containerRegistry.RegisterForNavigation<SignGeneralScriptPage>("SignGeneralScript");

@@ -90,6 +90,7 @@ namespace WebApi
         /// </summary>
         static async Task ReportErrors(HttpContext context, Func<Task> next)
         {
+            Interlocked.Increment(ref answering);
             try
             {
                 await next();
@@ -101,7 +102,21 @@ namespace WebApi
                 context.Response.ContentType = "text/plain";
                 await context.Response.WriteAsync(e is Newtonsoft.Json.JsonException ? "The request body is not valid: " + e.Message : e.Message);
             }
+            finally
+            {
+                LastAnswered = DateTime.UtcNow;
+                Interlocked.Decrement(ref answering);
+            }
         }
+
+        static int answering;
+
+        /// <summary>
+        /// Whether no request is being answered and none ended in the last <paramref name="span"/>: a test lets one app go quiet before starting the next.
+        /// </summary>
+        public static bool QuietFor(TimeSpan span) => answering == 0 && DateTime.UtcNow - LastAnswered > span;
+
+        static DateTime LastAnswered;
 
         static readonly string[] OpenPaths = { "/auth/login", "/auth/token-login", "/auth/two-factor/registration", "/store/", "/reset-password" };
 

@@ -53,6 +53,16 @@ namespace SelleLio.Tests
             WaitUntil(() => WebApiServer.Store.Appointments.First(a => a.Id == id).Status == AppointmentStatus.CheckedOut, "the check-out");
         }
 
+        [Fact]
+        public void AppointmentOpensItsPatientsWorkspace()
+        {
+            var viewModel = DaySheet(out _);
+            var appointment = WaitFor(() => viewModel.Appointments.FirstOrDefault(), "today's appointments");
+            viewModel.ShowAppointmentPatientCommand.Execute(appointment);
+            var workspace = WaitFor<PatientWorkspacePage>();
+            Assert.Equal(appointment.PatientId, ((PatientWorkspacePageViewModel)workspace.BindingContext).Patient.Id);
+        }
+
         static CreateAppointmentPageViewModel OpenNewAppointment(MainPageViewModel viewModel)
         {
             var appointment = WaitFor(() => viewModel.Appointments.FirstOrDefault(), "today's appointments");

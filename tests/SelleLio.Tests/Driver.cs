@@ -45,6 +45,12 @@ namespace SelleLio.Tests
         /// </summary>
         public static MainActivity Start(bool keepDevice = false)
         {
+            // The app of the test before may still be loading a page; it finishes before the next app replaces it.
+            var end = DateTime.Now.AddSeconds(3);
+            while (!WebApiServer.QuietFor(TimeSpan.FromMilliseconds(300)) && DateTime.Now < end)
+            {
+                Thread.Sleep(20);
+            }
             Screen.Answers.Clear();
             Screen.Alerts.Clear();
             new UserService(null).ResetLoggedInUser();
@@ -63,11 +69,12 @@ namespace SelleLio.Tests
         public static Page Top => Screen.TopPage;
 
         /// <summary>
-        /// Waits until a page of the given type is on top.
+        /// Waits until a page of the given type is on top, or is the TabbedPage of the tab on top.
         /// </summary>
         public static T WaitFor<T>() where T : Page
         {
-            return (T)Screen.WaitFor(page => page is T, Timeout) ?? throw new Exception($"{typeof(T).Name} never came on top; on top: {Top?.GetType().Name}");
+            var page = Screen.WaitFor(top => top is T || top.Parent is TabbedPage && top.Parent is T, Timeout) ?? throw new Exception($"{typeof(T).Name} never came on top; on top: {Top?.GetType().Name}");
+            return page as T ?? (T)page.Parent;
         }
 
         public static void WaitUntil(Func<bool> condition, string what) => WaitFor(() => condition() ? what : null, what);

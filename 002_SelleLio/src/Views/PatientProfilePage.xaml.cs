@@ -10,26 +10,9 @@ using Xamarin.Forms.Xaml;
 
 namespace SelleLio.Views
 {
-	[XamlFilePath("Views\\PatientProfilePage.xaml")]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PatientProfilePage : ContentPage
 	{
-		[global::System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-		private ContentPage root;
-
-		[global::System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-		private Label pharmacyPhoneLabel;
-
-		[global::System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-		private Label AlertTitle;
-
-		[global::System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-		private Label emailLabel;
-
-		[global::System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-		private Label homePhoneLabel;
-
-		[global::System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-		private Label otherPhoneLabel;
         public PatientProfilePageViewModel ViewModel
         {
             get
@@ -198,6 +181,54 @@ namespace SelleLio.Views
 
             canvas.DrawPath(path, solidFillPaint);
             canvas.DrawPath(path, borderPaint);
+        }
+
+        private DataTemplate CreateProfileItemTemplate()
+        {
+            // The factory runs once per realized item, so each entry gets its own labels and
+            // bindings.
+            return new DataTemplate(() =>
+            {
+                var layout = new StackLayout();
+
+                var firstLabel = new Label();
+                firstLabel.SetBinding(Label.FormattedTextProperty,
+                    new Binding("TheText1", converter: FindConverter("StringToFormattedTextConverter")));
+                // The negative bottom margin here and negative top margin on the second label pull
+                // the two lines together so they read as one entry.
+                firstLabel.Margin = new Thickness(15, 0, 5, -5);
+                layout.Children.Add(firstLabel);
+
+                var secondLabel = new Label();
+                secondLabel.SetBinding(Label.FormattedTextProperty,
+                    new Binding("TheText2", converter: FindConverter("StringToFormattedTextConverter")));
+                secondLabel.Margin = new Thickness(15, -5, 5, 5);
+                layout.Children.Add(secondLabel);
+
+                return layout;
+            });
+        }
+
+        /// <summary>
+        /// Looks up a converter by key, checking the page's own resources before the application's,
+        /// so a page-level entry shadows an app-wide one. Returns null when neither has the key or
+        /// the entry is not an IValueConverter.
+        /// </summary>
+        private IValueConverter FindConverter(string key)
+        {
+            object value;
+            if (Resources != null && Resources.TryGetValue(key, out value))
+            {
+                return value as IValueConverter;
+            }
+
+            var application = Application.Current;
+            if (application != null && application.Resources != null && application.Resources.TryGetValue(key, out value))
+            {
+                return value as IValueConverter;
+            }
+
+            return null;
         }
     }
 }
