@@ -75,6 +75,7 @@ namespace SelleLio
             containerRegistry.RegisterForNavigation<QuickMedsPage>("QuickMeds");
             containerRegistry.RegisterForNavigation<PharmacySelectionPage>("PickPharmacy");
             containerRegistry.RegisterForNavigation<SignaturePage>("Signature");
+            containerRegistry.RegisterForNavigation<SignAndSavePage>("SignAndSave");
             containerRegistry.RegisterForNavigation<EditMedicationCommentPage>("EditMedicationComment");
             containerRegistry.RegisterForNavigation<HTMLNotePage>("ViewHTMLNote");
             containerRegistry.RegisterForNavigation<QuickTextPage>("QuickText");

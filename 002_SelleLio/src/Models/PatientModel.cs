@@ -29,6 +29,12 @@ namespace SelleLio.Models
 
         [JsonIgnore]
         public string NameAndRecordId => this.FullName + (this.RecordId != null ? "    (" + this.RecordId + ")" : "");
+
+        /// <summary>
+        /// The patient line of an unsigned script's row.
+        /// </summary>
+        [JsonIgnore]
+        public string Details => NameAndRecordId;
     }
 
     public class PatientSearchFilter

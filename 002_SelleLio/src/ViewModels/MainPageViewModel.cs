@@ -25,6 +25,7 @@ namespace SelleLio.ViewModels
         private readonly IUserService _userService;
         private readonly IDaysheetService _daysheetService;
         private readonly IAppointmentService _appointmentService;
+        private readonly IScriptService _scriptService;
 
         private PatientSearchFilter _selectedPatientFilter;
         private string _patientSearchFilterPlaceholder;
@@ -41,6 +42,7 @@ namespace SelleLio.ViewModels
         private WaitingRoomGroup _appointmentGroup = WaitingRoomGroup.All;
         private bool _isRefreshingAppointments;
         private string _numberOfAppointmentsLabel;
+        private bool _isRefreshingScripts;
 
         public ObservableCollection<PatientModel> Patients { get; } = new ObservableCollection<PatientModel>();
         public ObservableCollection<ProviderModel> Providers { get; } = new ObservableCollection<ProviderModel>();
@@ -49,6 +51,8 @@ namespace SelleLio.ViewModels
         public ObservableCollection<AppointmentModel> Appointments { get; } = new ObservableCollection<AppointmentModel>();
         public ObservableCollection<ProviderModel> AppointmentProviders { get; } = new ObservableCollection<ProviderModel>();
         public ObservableCollection<UserClinicModel> AppointmentClinics { get; } = new ObservableCollection<UserClinicModel>();
+
+        public ObservableCollection<UnsignedScriptModel> UnsignedScripts { get; } = new ObservableCollection<UnsignedScriptModel>();
 
         /// <summary>
         /// The appointment groups, in the order of WaitingRoomGroup.
@@ -147,6 +151,12 @@ namespace SelleLio.ViewModels
             set => SetProperty(ref _numberOfAppointmentsLabel, value);
         }
 
+        public bool IsRefreshingScripts
+        {
+            get => _isRefreshingScripts;
+            set => SetProperty(ref _isRefreshingScripts, value);
+        }
+
         /// <summary>
         /// The signed-in user; the page reads its permissions.
         /// </summary>
@@ -166,10 +176,12 @@ namespace SelleLio.ViewModels
         public DelegateCommand<UnsignedScriptModel> ShowScriptCommand { get; }
         public DelegateCommand RefreshAppointmentsCommand { get; }
         public DelegateCommand<AppointmentModel> DisplayOptionsCommand { get; }
+        public DelegateCommand RefreshScriptsCommand { get; }
 
         public MainPageViewModel(INavigationService navigationService, IPageDialogService dialogService, IActivityLogger activityLogger,
             IPatientService patientService, IProviderService providerService, IClinicService clinicService, IUserService userService,
-            IDaysheetService daysheetService, IAppointmentService appointmentService, IEventAggregator eventAggregator)
+            IDaysheetService daysheetService, IAppointmentService appointmentService, IEventAggregator eventAggregator,
+            IScriptService scriptService)
             : base(navigationService, dialogService, activityLogger)
         {
             _patientService = patientService;
@@ -178,6 +190,7 @@ namespace SelleLio.ViewModels
             _userService = userService;
             _daysheetService = daysheetService;
             _appointmentService = appointmentService;
+            _scriptService = scriptService;
 
             SelectedPatientFilter = SelectSearchFilterList[0];
             SearchPatientCommand = new DelegateCommand(async () => await SearchPatients(), () => true);
@@ -191,7 +204,9 @@ namespace SelleLio.ViewModels
 
             // A new appointment may belong on the day sheet shown.
             eventAggregator.GetEvent<AppointmentCreatedEvent>().Subscribe(LoadAppointments);
-            ShowScriptCommand = new DelegateCommand<UnsignedScriptModel>(script => { }, script => false);
+            ShowScriptCommand = new DelegateCommand<UnsignedScriptModel>(ShowScript, script => script != null);
+            RefreshScriptsCommand = new DelegateCommand(LoadUnsignedScripts, () => true);
+            eventAggregator.GetEvent<ScriptSignedEvent>().Subscribe(LoadUnsignedScripts);
         }
 
         public override async Task InitializeAsync(INavigationParameters parameters)
@@ -230,6 +245,7 @@ namespace SelleLio.ViewModels
                 IsBusy = false;
             }
 
+            LoadUnsignedScripts();
             await SearchPatients();
         }
 
@@ -390,6 +406,56 @@ namespace SelleLio.ViewModels
         private async void ShowPatient(PatientModel patient)
         {
             await _navigationService.NavigateAsync("PatientWorkspace", new NavigationParameters { { "model", patient } });
+        }
+
+        private async void LoadUnsignedScripts()
+        {
+            try
+            {
+                IsRefreshingScripts = true;
+                var scripts = await _scriptService.GetUnsignedScripts();
+                UnsignedScripts.Clear();
+                UnsignedScripts.AddRange(scripts);
+            }
+            catch (Exception ex)
+            {
+                await _dialogService.DisplayAlertAsync("Error", ex.Message, "OK");
+            }
+            finally
+            {
+                IsRefreshingScripts = false;
+            }
+        }
+
+        /// <summary>
+        /// Opens the script's sign page; the unsigned scripts of its series are signed with it.
+        /// </summary>
+        private async void ShowScript(UnsignedScriptModel script)
+        {
+            var associatedScripts = UnsignedScripts.Where(s => s != script && script.IsAssociatedWithOtherScripts && s.IsAssociatedWithOtherScripts
+                && s.Type == script.Type && s.Patient?.Id == script.Patient?.Id).ToList();
+            var parameters = new NavigationParameters
+            {
+                { SignScriptPageViewModel.ModelParamName, script },
+                { SignScriptPageViewModel.AssociatedScriptsParamName, associatedScripts },
+                { SignScriptPageViewModel.AutoSignPermissionParamName, script.CanAutoSign }
+            };
+            await _navigationService.NavigateAsync("Navigation/" + SignPage(script), parameters, useModalNavigation: true);
+        }
+
+        private static string SignPage(UnsignedScriptModel script)
+        {
+            switch (script.Type)
+            {
+                case ScriptDrugType.Methadone:
+                    return "SignMethadoneScript";
+                case ScriptDrugType.Suboxone:
+                    return "SignSuboxoneScript";
+                case ScriptDrugType.Cannabinoid:
+                    return "SignCannabinoidScript";
+                default:
+                    return ((UnsignedGeneralScriptModel)script).IsCommentBased ? "SignCommentBasedScript" : "SignGeneralScript";
+            }
         }
     }
 }
