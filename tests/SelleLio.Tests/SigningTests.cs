@@ -42,7 +42,8 @@ namespace SelleLio.Tests
             var list = Find<ListView>(main, l => l.ItemsSource == viewModel.UnsignedScripts);
             var script = WaitFor(() => viewModel.UnsignedScripts.FirstOrDefault(s => s.Id == id), "unsigned script " + id);
             list.NotifyRowTapped(viewModel.UnsignedScripts.IndexOf(script), null);
-            WaitUntil(() => Top.BindingContext is SignScriptPageViewModel sign && sign.Model == script, "the sign page of " + script.ScriptKey);
+            // Each sign page sets its Script last on arrival.
+            WaitUntil(() => Top.BindingContext is SignScriptPageViewModel sign && sign.GetType().GetProperty("Script").GetValue(sign) == script, "the sign page of " + script.ScriptKey);
             return Top;
         }
 
