@@ -130,6 +130,7 @@ namespace SelleLio.Tests
                 Assert.True(Stored(id).IsSigned);
                 Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, Stored(id).Signature.Take(4));
                 Close(Top);
+                WaitUntil(() => viewModel.UnsignedScripts.All(s => s.Id != id), "script " + id + " to leave the list");
             }
         }
 
@@ -161,6 +162,7 @@ namespace SelleLio.Tests
             WaitForAlert("has been printed remotely to King Street Pharmacy");
             Assert.Equal(new[] { "9 Fax", "10 Fax", "9 RemotePrint" }, WebApiServer.Store.Deliveries.Select(d => d.ScriptId + " " + d.Kind));
             Close(page);
+            WaitUntil(() => viewModel.UnsignedScripts.All(s => s.Id != 9), "the series to leave the list");
 
             page = Open(viewModel, 17);
             Autosign(page, 17);
