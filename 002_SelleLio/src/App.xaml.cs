@@ -75,9 +75,12 @@ namespace SelleLio
             containerRegistry.RegisterForNavigation<QuickMedsPage>("QuickMeds");
             containerRegistry.RegisterForNavigation<PharmacySelectionPage>("PickPharmacy");
             containerRegistry.RegisterForNavigation<SignaturePage>("Signature");
+            containerRegistry.RegisterForNavigation<SignAndSavePage>("SignAndSave");
             containerRegistry.RegisterForNavigation<EditMedicationCommentPage>("EditMedicationComment");
             containerRegistry.RegisterForNavigation<HTMLNotePage>("ViewHTMLNote");
             containerRegistry.RegisterForNavigation<QuickTextPage>("QuickText");
+            containerRegistry.RegisterForNavigation<CreateTextNotePage>("CreateTextNote");
+            containerRegistry.RegisterForNavigation<PatientWorkspacePage>("PatientWorkspace");
             containerRegistry.RegisterForNavigation<SignMethadoneScriptPage>("SignMethadoneScript");
             containerRegistry.RegisterForNavigation<SignSuboxoneScriptPage>("SignSuboxoneScript");
             containerRegistry.RegisterForNavigation<SignGeneralScriptPage>("SignGeneralScript");
