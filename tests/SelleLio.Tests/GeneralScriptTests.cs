@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Prism.Navigation;
 using SelleLio.Custom;
 using SelleLio.Models;
 using SelleLio.ViewModels;
@@ -17,15 +16,9 @@ namespace SelleLio.Tests
     {
         static GeneralScriptsPageViewModel GenScripts(int patientId, out GeneralScriptsPage page, string userName = "amorgan")
         {
-            SignIn(userName);
-            var main = (MainPageViewModel)WaitFor<MainPage>().BindingContext;
-            var patient = WaitFor(() => main.Patients.FirstOrDefault(p => p.Id == patientId), "the patient");
-            // TEMP until the workspace is on main
-            page = new GeneralScriptsPage();
-            Application.Current.MainPage.Navigation.PushModalAsync(new NavigationPage(page)).Wait();
+            var workspace = WorkspaceTests.OpenPatient(patientId, userName);
+            workspace.CurrentPage = page = workspace.Children.OfType<GeneralScriptsPage>().Single();
             var tab = page.ViewModel;
-            tab.InitializeAsync(new NavigationParameters { { "model", patient } }).Wait();
-            tab.IsActive = true;
             WaitUntil(() => !tab.IsBusy && tab.Scripts.Any(), "the general scripts");
             return tab;
         }
@@ -80,7 +73,8 @@ namespace SelleLio.Tests
         public void ListShowsCurrentScriptsLoadsAllAndRefreshes()
         {
             var tab = GenScripts(105, out var page);
-            Assert.Contains(tab.Scripts, s => s.Id == 11);
+            var current = tab.Scripts.First(s => s.Id == 11);
+            Assert.Equal(Color.FromHex("#FFFD9E"), ((ViewCell)Find<ListView>(page).TemplatedItems[tab.Scripts.IndexOf(current)]).View.BackgroundColor);
             Assert.DoesNotContain(tab.Scripts, s => s.Id == 13);
             Tap(Button(page, "Load all"));
             WaitFor(() => tab.Scripts.FirstOrDefault(s => s.Id == 13), "the old cancelled script");
