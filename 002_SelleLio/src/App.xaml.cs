@@ -9,6 +9,7 @@ using Prism;
 using Prism.Ioc;
 using Prism.Unity;
 
+using SelleLio.APIClient;
 using SelleLio.Views;
 using SelleLio.Services;
 using SelleLio.DependencyServices;
@@ -25,6 +26,25 @@ namespace SelleLio
 	public partial class App : Prism.Unity.PrismApplication
     {
         public const string AppName = "com.example.SelleLio";
+
+        /// <summary>
+        /// Static fields initialize in order; keep these above the services below, or they receive
+        /// null.
+        /// </summary>
+        private static readonly IPvWebApiClient ApiClient = new PvWebApiClient();
+        private static readonly IPhotoCache PhotoCache = DependencyService.Get<IPhotoCache>();
+        private static readonly IUserService UserService = new UserService(ApiClient);
+        private static readonly IAuthenticationService AuthService = new AuthenticationService(ApiClient, UserService, PhotoCache);
+
+        /// <summary>
+        /// Unset values default to Unspecified.
+        /// </summary>
+        public enum Theme
+        {
+            Unspecified = 0,
+            Light = 1,
+            Dark = 2
+        }
 
         public static App Instance => Current as App;
 

@@ -23,6 +23,11 @@ namespace SelleLio.Tests
         public static PatientWorkspacePage OpenPatient(int patientId, string userName = "amorgan")
         {
             SignIn(userName);
+            return ShowPatient(patientId);
+        }
+
+        public static PatientWorkspacePage ShowPatient(int patientId)
+        {
             var main = WaitFor<MainPage>();
             var viewModel = (MainPageViewModel)main.BindingContext;
             WaitUntil(() => viewModel.NumberOfRecordsLabel != null, "the first patients");
@@ -33,7 +38,7 @@ namespace SelleLio.Tests
             return WaitFor<PatientWorkspacePage>();
         }
 
-        static PatientNotesPageViewModel NotesTab(PatientWorkspacePage workspace)
+        public static PatientNotesPageViewModel NotesTab(PatientWorkspacePage workspace)
         {
             var tab = workspace.Children.OfType<PatientNotesPage>().Single();
             workspace.CurrentPage = tab;
