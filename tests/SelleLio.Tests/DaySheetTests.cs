@@ -60,7 +60,7 @@ namespace SelleLio.Tests
             var appointment = WaitFor(() => viewModel.Appointments.FirstOrDefault(), "today's appointments");
             viewModel.ShowAppointmentPatientCommand.Execute(appointment);
             var workspace = WaitFor<PatientWorkspacePage>();
-            Assert.Equal(appointment.PatientId, ((PatientWorkspacePageViewModel)workspace.BindingContext).Patient.Id);
+            WaitUntil(() => ((PatientWorkspacePageViewModel)workspace.BindingContext).Patient?.Id == appointment.PatientId, "the appointment's patient");
         }
 
         static CreateAppointmentPageViewModel OpenNewAppointment(MainPageViewModel viewModel)
