@@ -29,13 +29,17 @@ namespace SelleLio.Tests
         {
             var viewModel = DaySheet(out var page);
             Switch(page).SelectedSegment = 1;
-            int all = WebApiServer.Store.Appointments.Count(a => a.ScheduledDateTime.Date == DateTime.Today && a.PatientId > 0);
+            int all;
+            lock (WebApiServer.Store.Sync)
+            {
+                all = WebApiServer.Store.Appointments.Count(a => a.ScheduledDateTime.Date == DateTime.Today && a.PatientId > 0);
+            }
             WaitUntil(() => viewModel.Appointments.Count == all, "today's appointments");
             Assert.True(Find<ListView>(page, l => l.ItemsSource == viewModel.Appointments).IsVisible);
 
             viewModel.AppointmentGroup = WaitingRoomGroup.InFacility;
-            WaitUntil(() => viewModel.Appointments.Count < all, "the in-facility group");
-            Assert.All(viewModel.Appointments, a => Assert.Contains(a.Status, new[] { AppointmentStatus.Waiting, AppointmentStatus.WithStaff, AppointmentStatus.WithProvider }));
+            var inFacility = new[] { AppointmentStatus.Waiting, AppointmentStatus.WithStaff, AppointmentStatus.WithProvider };
+            WaitUntil(() => viewModel.Appointments.Count < all && viewModel.Appointments.All(a => inFacility.Contains(a.Status)), "the in-facility group");
         }
 
         [Fact]

@@ -47,7 +47,7 @@ namespace SelleLio.Tests
         {
             // The app of the test before may still be loading a page; it finishes before the next app replaces it.
             var end = DateTime.Now.AddSeconds(3);
-            while (!WebApiServer.QuietFor(TimeSpan.FromMilliseconds(300)) && DateTime.Now < end)
+            while (!WebApiServer.QuietFor(TimeSpan.FromMilliseconds(600)) && DateTime.Now < end)
             {
                 Thread.Sleep(20);
             }
