@@ -69,6 +69,8 @@ namespace SelleLio
             containerRegistry.RegisterForNavigation<CancelMethadoneScriptPage>("CancelMethadoneScript");
             containerRegistry.RegisterForNavigation<CancelSuboxoneScriptPage>("CancelSuboxoneScript");
             containerRegistry.RegisterForNavigation<CreateGeneralScriptPage>("CreateGeneralScript");
+            containerRegistry.RegisterForNavigation<CreateMethadoneScriptPage>("CreateMethadoneScript");
+            containerRegistry.RegisterForNavigation<CreateSuboxoneScriptPage>("CreateSuboxoneScript");
             containerRegistry.RegisterForNavigation<CommentBasedScriptPage>("CommentBasedDetails");
             containerRegistry.RegisterForNavigation<MedicationBasedScriptPage>("MedicationBasedDetails");
             containerRegistry.RegisterForNavigation<ConfirmAutoDetectedMedsPage>("ConfirmAutoDetectedMeds");

@@ -373,6 +373,7 @@ namespace SelleLio.ViewModels
             CancelTypes = prefillModel.CancelTypes;
 
             CarryDoses = prefillModel.CarryDoses;
+            InStockDoses = prefillModel.InStockDoses;
 
             DoseCancelTypes = prefillModel.DoseCancelTypes;
 

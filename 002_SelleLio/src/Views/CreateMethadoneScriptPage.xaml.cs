@@ -1,6 +1,7 @@
+using Prism.Mvvm;
 using SelleLio.Models;
-using SelleLio.Services.Exceptions;
 using SelleLio.ViewModels;
+using SelleLio.ViewModels.Converters;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -14,11 +15,30 @@ namespace SelleLio.Views
 		/// </summary>
 		protected override bool IsFirstPage => true;
 
+		private Picker providerPicker;
+		private Picker clinicPicker;
+		private Picker intervalsPicker;
+		private Entry txtDailyDose1;
+		private Entry txtDailyDose2;
+		private Entry txtDailyDose3;
+		private Entry txtDailyDose4;
+		private Picker breakPicker;
+
+		public CreateMethadoneScriptPage()
+		{
+			InitializeComponent();
+		}
+
 		/// <summary>
 		/// Builds the view in code, with every control bound by property name to the view model.
 		/// </summary>
 		private void InitializeComponent()
 		{
+			SetValue(ViewModelLocator.AutowireViewModelProperty, true);
+			Title = "New Methadone Script";
+			ToolbarItems.Add(Toolbar("Cancel", "CancelCommand"));
+			ToolbarItems.Add(Toolbar("Save", "SaveCommand"));
+
 			var messagesLabel = new Label();
 			messagesLabel.SetBinding(Label.TextProperty, "Messages");
 
@@ -36,10 +56,25 @@ namespace SelleLio.Views
 			providerPicker = new Picker();
 			providerPicker.SetBinding(Picker.ItemsSourceProperty, "Providers");
 			providerPicker.SetBinding(Picker.SelectedItemProperty, "Provider");
+			providerPicker.ItemDisplayBinding = new Binding("FullName");
 
 			clinicPicker = new Picker();
 			clinicPicker.SetBinding(Picker.ItemsSourceProperty, "Clinics");
 			clinicPicker.SetBinding(Picker.SelectedItemProperty, "Clinic");
+			clinicPicker.ItemDisplayBinding = new Binding("Name");
+
+			var signatureImage = new Image { HeightRequest = 50 };
+			signatureImage.SetBinding(Image.SourceProperty, "Signature", converter: new ByteArrayToImageSourceConverter());
+			signatureImage.SetBinding(VisualElement.IsVisibleProperty, "ShowSignature");
+
+			var signButton = new Button { Text = "Sign" };
+			signButton.SetBinding(Button.CommandProperty, "SignCommand");
+
+			var pharmacyLabel = new Label();
+			pharmacyLabel.SetBinding(Label.TextProperty, "Pharmacy.Name");
+
+			var changePharmacyButton = new Button { Text = "Change" };
+			changePharmacyButton.SetBinding(Button.CommandProperty, "PickPharmacyCommand");
 
 			intervalsPicker = new Picker();
 			intervalsPicker.SetBinding(Picker.ItemsSourceProperty, "Intervals");
@@ -106,10 +141,17 @@ namespace SelleLio.Views
 					{
 						messagesLabel,
 						autoSignLabel,
+						signatureImage,
+						signButton,
 						patientNameLabel,
 						drugTypePicker,
 						providerPicker,
 						clinicPicker,
+						new StackLayout
+						{
+							Orientation = StackOrientation.Horizontal,
+							Children = { pharmacyLabel, changePharmacyButton }
+						},
 						intervalsPicker,
 						txtDailyDose1,
 						txtDailyDose2,
@@ -129,6 +171,13 @@ namespace SelleLio.Views
 					}
 				}
 			};
+		}
+
+		private static Xamarin.Forms.ToolbarItem Toolbar(string text, string command)
+		{
+			var item = new Custom.ToolbarItem { Text = text };
+			item.SetBinding(MenuItem.CommandProperty, command);
+			return item;
 		}
 	}
 }

@@ -3,6 +3,7 @@ using Xamarin.Forms.Xaml;
 
 namespace SelleLio.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MethadoneScriptPage : ModalPage
     {
         public MethadoneScriptPage()

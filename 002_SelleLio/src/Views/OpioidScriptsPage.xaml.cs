@@ -25,7 +25,7 @@ namespace SelleLio.Views
     private void OnScriptTapped(object sender, ItemTappedEventArgs args)
     {
       //Assign script
-      var script = args.Item as OpioidScriptModel;
+      var script = args.Item as ScriptModel;
       //Show script
       if (this.ViewModel.ShowScriptCommand.CanExecute(script))
         this.ViewModel.ShowScriptCommand.Execute(script);
