@@ -1,12 +1,10 @@
+using System;
 using System.Linq;
-using System.Threading;
-using Prism.Navigation;
 using SelleLio.Models;
 using SelleLio.ViewModels;
 using SelleLio.Views;
 using WebApi;
 using Xamarin.Forms;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 using static SelleLio.Tests.Driver;
 
@@ -15,45 +13,38 @@ namespace SelleLio.Tests
     public class OpioidScriptTests
     {
         /// <summary>
-        /// Signs in (the server as seeded), finds the patient and opens the "OAT Scripts" tab.
+        /// Signs in (the server as seeded, then <paramref name="arrange"/>d), taps the patient and
+        /// selects the "OAT Scripts" tab.
         /// </summary>
-        static OpioidScriptsPageViewModel OatTab(string patientName, out OpioidScriptsPage tab, System.Action<Store> arrange = null)
+        static OpioidScriptsPageViewModel OatTab(int patientId, out OpioidScriptsPage tab, Action<Store> arrange = null)
         {
             WebApiServer.Reset();
             arrange?.Invoke(WebApiServer.Store);
-            SignIn("amorgan");
-            var main = WaitFor<MainPage>();
-            var patients = (MainPageViewModel)main.BindingContext;
-            WaitUntil(() => patients.NumberOfRecordsLabel != null, "the first patients");
-            Find<Entry>(main).Text = patientName.Split(',')[0];
-            Tap(Button(main, "Search"));
-            var patient = WaitFor(() => patients.Patients.FirstOrDefault(p => p.FullName == patientName), patientName);
-            // INTERIM until the workspace lands
-            OpioidScriptsPageViewModel viewModel = null;
-            OpioidScriptsPage page = null;
-            Device.BeginInvokeOnMainThread(() => { });
-            page = new OpioidScriptsPage();
-            viewModel = (OpioidScriptsPageViewModel)page.BindingContext;
-            viewModel.InitializeAsync(new NavigationParameters { { "model", patient } }).Wait();
-            viewModel.OnNavigatedTo(new NavigationParameters());
-            tab = page;
-            WaitUntil(() => !viewModel.IsBusy && viewModel.Scripts.Count > 0 && viewModel.Scripts[0].Id >= 0 && !viewModel.Scripts[0].Overview.StartsWith("Loading"), "the patient's opioid scripts");
-            return viewModel;
+            var workspace = WorkspaceTests.OpenPatient(patientId);
+            tab = workspace.Children.OfType<OpioidScriptsPage>().Single();
+            workspace.CurrentPage = tab;
+            var scripts = (OpioidScriptsPageViewModel)tab.BindingContext;
+            WaitUntil(() => !scripts.IsBusy && scripts.Scripts.FirstOrDefault() is ScriptModel first && !first.Overview.StartsWith("Loading"), "the opioid scripts");
+            return scripts;
         }
 
         static ScriptModel Row(OpioidScriptsPageViewModel tab, string key) => WaitFor(() => tab.Scripts.FirstOrDefault(s => s.ScriptKey == key), key);
 
-        static T Open<T>(OpioidScriptsPageViewModel tab, string key) where T : Page
+        /// <summary>
+        /// Taps the script's row.
+        /// </summary>
+        static T Open<T>(OpioidScriptsPage tabPage, string key) where T : Page
         {
-            tab.ShowScriptCommand.Execute(Row(tab, key));
+            var tab = (OpioidScriptsPageViewModel)tabPage.BindingContext;
+            Find<ListView>(tabPage).NotifyRowTapped(tab.Scripts.IndexOf(Row(tab, key)), null);
             var page = WaitFor<T>();
             WaitUntil(() => page.BindingContext is OpioidScriptPageViewModel details && details.Model != null && !details.IsBusy, key + " to open");
             return page;
         }
 
-        static CancelOpioidScriptPageViewModel OpenCancel(OpioidScriptsPageViewModel tab, string key, out Page page)
+        static CancelOpioidScriptPageViewModel OpenCancel(OpioidScriptsPage tabPage, string key, out Page page)
         {
-            Tap(Button(key.StartsWith("MS") ? Open<MethadoneScriptPage>(tab, key) : Open<SuboxoneScriptPage>(tab, key), "Cancel"));
+            Tap(Button(key.StartsWith("MS") ? Open<MethadoneScriptPage>(tabPage, key) : Open<SuboxoneScriptPage>(tabPage, key), "Cancel"));
             page = WaitFor(() => Top is CancelMethadoneScriptPage || Top is CancelSuboxoneScriptPage ? Top : null, "the cancel page");
             var cancel = (CancelOpioidScriptPageViewModel)page.BindingContext;
             WaitUntil(() => cancel.SelectedCancelType != null && !cancel.IsBusy, "the cancel prefill");
@@ -65,7 +56,7 @@ namespace SelleLio.Tests
             WaitUntil(() => tab.AddMethadoneScriptCommand.CanExecute(), "the tab to settle");
             Tap(Button(tabPage, typeof(T) == typeof(CreateMethadoneScriptPage) ? "New Meth" : "New Sub"));
             var form = (CreateOpioidScriptPageViewModel)WaitFor<T>().BindingContext;
-            WaitUntil(() => form.Provider != null && !form.IsBusy, "the prefilled form");
+            WaitUntil(() => form.Provider != null && !form.IsBusy && !tab.IsBusy, "the prefilled form");
             return form;
         }
 
@@ -74,12 +65,14 @@ namespace SelleLio.Tests
         [Fact]
         public void OatTabListsScriptsThenNoneOrAnError()
         {
-            var tab = OatTab("Adams, Olivia", out _);
+            var tab = OatTab(101, out _);
             Assert.Equal(new[] { "MS1003", "MS1002", "MS1001" }, tab.Scripts.Select(s => s.ScriptKey));
             Assert.True(Row(tab, "MS1002").PrintIcon);
 
-            tab = OatTab("Davis, Mia", out var page);
+            tab = OatTab(107, out var page);
             Assert.Equal("The patient has no scripts", tab.Scripts.Single().Overview);
+            Find<ListView>(page).NotifyRowTapped(0, null);
+            Assert.False(tab.IsBusy);
 
             WebApiServer.Store.UserById(1).Permissions.CanViewPatientOpioidScripts = false;
             Tap(Button(page, "Load all"));
@@ -89,7 +82,7 @@ namespace SelleLio.Tests
         [Fact]
         public void LoadAllShowsTheLoadingRowThenOldScriptsAndRefreshHidesThem()
         {
-            var tab = OatTab("Adams, Olivia", out var page);
+            var tab = OatTab(101, out var page);
             lock (WebApiServer.Store.Sync)
             {
                 Tap(Button(page, "Load all"));
@@ -104,22 +97,22 @@ namespace SelleLio.Tests
         [Fact]
         public void SignedMethadoneAndSuboxoneScriptsShowTheirSignature()
         {
-            var tab = OatTab("Adams, Olivia", out _);
-            var page = Open<MethadoneScriptPage>(tab, "MS1002");
+            OatTab(101, out var tabPage);
+            var page = Open<MethadoneScriptPage>(tabPage, "MS1002");
             Assert.Equal("MS1002", page.Title);
             Assert.NotNull(((OpioidScriptPageViewModel)page.BindingContext).Signature);
             Tap(page, "Close");
 
-            tab = OatTab("Baker, Liam", out _);
-            var suboxone = (OpioidScriptPageViewModel)Open<SuboxoneScriptPage>(tab, "SB1005").BindingContext;
+            OatTab(102, out tabPage);
+            var suboxone = (OpioidScriptPageViewModel)Open<SuboxoneScriptPage>(tabPage, "SB1005").BindingContext;
             Assert.NotNull(suboxone.Signature);
         }
 
         [Fact]
         public void SignedScriptIsFaxedToItsPharmacy()
         {
-            var tab = OatTab("Adams, Olivia", out _);
-            Tap(Button(Open<MethadoneScriptPage>(tab, "MS1002"), "Fax"));
+            OatTab(101, out var tabPage);
+            Tap(Button(Open<MethadoneScriptPage>(tabPage, "MS1002"), "Fax"));
             WaitForAlert("The script MS1002 has been faxed to King Street Pharmacy");
             Assert.Equal(2, Stored("MS1002").PrintCount);
         }
@@ -127,9 +120,9 @@ namespace SelleLio.Tests
         [Fact]
         public void MultiPharmacySeriesIsPrintedRemotely()
         {
-            var tab = OatTab("Chen, Ava", out _, store => store.Scripts.Where(s => s.SeriesId == 2).ToList().ForEach(s => s.IsSigned = true));
+            OatTab(105, out var tabPage, store => store.Scripts.Where(s => s.SeriesId == 2).ToList().ForEach(s => s.IsSigned = true));
             Answer("Remote Print As A Multi-Pharmacy Script");
-            Tap(Button(Open<MethadoneScriptPage>(tab, "MS1009"), "Print"));
+            Tap(Button(Open<MethadoneScriptPage>(tabPage, "MS1009"), "Print"));
             WaitForAlert("The multi pharmacy script MS1009 and all related scripts have been printed remotely");
             Assert.All(WebApiServer.Store.Scripts.Where(s => s.SeriesId == 2), s => Assert.Equal(1, s.PrintCount));
         }
@@ -137,8 +130,8 @@ namespace SelleLio.Tests
         [Fact]
         public void MethadoneScriptIsCancelledWithItsCarryAndInStockDoses()
         {
-            var tab = OatTab("Adams, Olivia", out _);
-            var cancel = OpenCancel(tab, "MS1002", out var page);
+            OatTab(101, out var tabPage);
+            var cancel = OpenCancel(tabPage, "MS1002", out var page);
             Assert.True(cancel.IsCarryDoseVisible && cancel.IsInStockDoseVisible);
             cancel.Comments = "Moved away";
             Answer("Yes");
@@ -151,8 +144,8 @@ namespace SelleLio.Tests
         [Fact]
         public void SuboxoneScriptIsCancelledUnlessTheConfirmationIsRefused()
         {
-            var tab = OatTab("Baker, Liam", out _);
-            var cancel = OpenCancel(tab, "SB1005", out var page);
+            OatTab(102, out var tabPage);
+            var cancel = OpenCancel(tabPage, "SB1005", out var page);
             Answer("No");
             Tap(Button(page, "Cancel"));
             WaitForAlert("Are you sure you want to cancel this script?");
@@ -167,7 +160,7 @@ namespace SelleLio.Tests
         [Fact]
         public void MethadoneScriptIsCreatedAfterTheDoseChangeWarning()
         {
-            var tab = OatTab("Adams, Olivia", out var tabPage);
+            var tab = OatTab(101, out var tabPage);
             var form = OpenCreate<CreateMethadoneScriptPage>(tab, tabPage);
             Assert.Contains("The monitor days have been prefilled", form.Messages);
             Assert.True(form.ShowAutoSignString);
@@ -194,7 +187,7 @@ namespace SelleLio.Tests
         [Fact]
         public void SuboxoneScriptIsCreatedWithADrawnSignature()
         {
-            var tab = OatTab("Brown, Emma", out var tabPage);
+            var tab = OatTab(103, out var tabPage);
             var form = OpenCreate<CreateSuboxoneScriptPage>(tab, tabPage);
             Assert.Equal("Dose 1: 8 mg = 1 x 8 mg tablet(s); Dose 2: 4 mg = 2 x 2 mg tablet(s)", form.AutoGeneratedDispenseInstructions);
 
@@ -215,7 +208,7 @@ namespace SelleLio.Tests
         [Fact]
         public void WarningAnsweredNoDoesNotCreateTheScript()
         {
-            var tab = OatTab("Adams, Olivia", out var tabPage);
+            var tab = OatTab(101, out var tabPage);
             var form = OpenCreate<CreateMethadoneScriptPage>(tab, tabPage);
             int before = WebApiServer.Store.Scripts.Count;
             form.DailyDose1 = 80;
@@ -230,7 +223,7 @@ namespace SelleLio.Tests
         [Fact]
         public void DosesOffTheStepGiveNoGeneratedInstructions()
         {
-            var tab = OatTab("Adams, Olivia", out var tabPage);
+            var tab = OatTab(101, out var tabPage);
             var form = OpenCreate<CreateMethadoneScriptPage>(tab, tabPage);
             form.DrugType = "Kadian";
             form.DailyDose1 = 65;
@@ -247,7 +240,7 @@ namespace SelleLio.Tests
         [Fact]
         public void ServerErrorShowsItsAlert()
         {
-            var tab = OatTab("Brown, Emma", out var tabPage);
+            var tab = OatTab(103, out var tabPage);
             var form = OpenCreate<CreateSuboxoneScriptPage>(tab, tabPage);
             form.DailyDose1 = 0;
             Tap(Top, "Save");
