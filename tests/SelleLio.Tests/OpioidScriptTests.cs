@@ -43,7 +43,8 @@ namespace SelleLio.Tests
             var tab = (OpioidScriptsPageViewModel)tabPage.BindingContext;
             Find<ListView>(tabPage).NotifyRowTapped(tab.Scripts.IndexOf(Row(tab, key)), null);
             var page = WaitFor<T>();
-            WaitUntil(() => page.BindingContext is OpioidScriptPageViewModel details && details.Model != null && !details.IsBusy, key + " to open");
+            WaitUntil(() => page.BindingContext is OpioidScriptPageViewModel details && !details.IsBusy
+                && details.GetType().GetProperty("Script").GetValue(details) != null, key + " to open");
             return page;
         }
 
