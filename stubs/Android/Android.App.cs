@@ -1,5 +1,6 @@
 // Stands in for Android.App: the activity an app starts from, the attribute that declares it and
-// the application context. Android drives an activity's life; here Create, Pause and Resume do.
+// the application context. Android drives an activity's life on its main thread; here Create, Pause
+// and Resume do.
 using System;
 using Android.Content;
 using Android.Content.PM;
@@ -20,11 +21,11 @@ namespace Android.App
     public class Activity : Context
     {
         /// <summary>
-        /// What Android does to bring the activity up: it calls OnCreate.
+        /// What Android does to bring the activity up: it calls OnCreate on the main thread.
         /// </summary>
         public void Create(Bundle savedInstanceState)
         {
-            OnCreate(savedInstanceState);
+            Looper.MainLooper.Send(_ => OnCreate(savedInstanceState), null);
         }
 
         /// <summary>
@@ -32,7 +33,7 @@ namespace Android.App
         /// </summary>
         public void Pause()
         {
-            OnPause();
+            Looper.MainLooper.Send(_ => OnPause(), null);
         }
 
         /// <summary>
@@ -40,7 +41,7 @@ namespace Android.App
         /// </summary>
         public void Resume()
         {
-            OnResume();
+            Looper.MainLooper.Send(_ => OnResume(), null);
         }
 
         /// <summary>

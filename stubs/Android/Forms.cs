@@ -63,18 +63,15 @@ namespace Xamarin.Forms
         {
             static readonly HashSet<Timer> timers = new HashSet<Timer>();
 
-            public bool IsInvokeRequired => false;
+            public bool IsInvokeRequired => !Looper.MainLooper.IsCurrentThread;
 
             public string RuntimePlatform => Device.Android;
 
             public OSAppTheme RequestedTheme => Forms.RequestedTheme;
 
-            /// <summary>
-            /// There is no UI thread to hand over to, so the action runs at once.
-            /// </summary>
             public void BeginInvokeOnMainThread(Action action)
             {
-                action();
+                Looper.MainLooper.Post(_ => action(), null);
             }
 
             public Ticker CreateTicker()
@@ -144,12 +141,12 @@ namespace Xamarin.Forms
             }
 
             /// <summary>
-            /// Calls back every interval until the callback returns false.
+            /// Calls back on the main thread every interval until the callback returns false.
             /// </summary>
             public void StartTimer(TimeSpan interval, Func<bool> callback)
             {
                 Timer timer = null;
-                timer = new Timer(_ =>
+                timer = new Timer(_ => Looper.MainLooper.Post(state =>
                 {
                     bool again;
                     try
@@ -173,7 +170,7 @@ namespace Xamarin.Forms
                             timer.Dispose();
                         }
                     }
-                });
+                }, null));
                 lock (timers)
                 {
                     timers.Add(timer);

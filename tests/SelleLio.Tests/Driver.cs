@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Android.OS;
 using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
 using SelleLio.Config;
@@ -61,6 +62,8 @@ namespace SelleLio.Tests
                 CrossFingerprint.AuthenticationStatus = FingerprintAuthenticationResultStatus.Succeeded;
                 Device.SetIdiom(TargetIdiom.Phone);
             }
+            // What a test starts continues on the app's main thread, as a tap's work does on a device.
+            SynchronizationContext.SetSynchronizationContext(Looper.MainLooper);
             var activity = new MainActivity();
             activity.Create(null);
             return activity;
@@ -80,7 +83,7 @@ namespace SelleLio.Tests
         public static void WaitUntil(Func<bool> condition, string what) => WaitFor(() => condition() ? what : null, what);
 
         /// <summary>
-        /// Waits until <paramref name="find"/> returns something; a list the app changes while it is read is read again.
+        /// Waits until <paramref name="find"/>, run on the main thread between the app's work, returns something.
         /// </summary>
         public static T WaitFor<T>(Func<T> find, string what) where T : class
         {
@@ -90,7 +93,7 @@ namespace SelleLio.Tests
                 T found = null;
                 try
                 {
-                    found = find();
+                    Looper.MainLooper.Send(_ => found = find(), null);
                 }
                 catch (InvalidOperationException)
                 {
@@ -125,7 +128,9 @@ namespace SelleLio.Tests
 
         public static T Find<T>(Page page, Func<T, bool> match = null) where T : Element
         {
-            return Descendants(page).OfType<T>().First(e => match == null || match(e));
+            T found = null;
+            Looper.MainLooper.Send(_ => found = Descendants(page).OfType<T>().First(e => match == null || match(e)), null);
+            return found;
         }
 
         /// <summary>
@@ -152,12 +157,12 @@ namespace SelleLio.Tests
             {
                 throw new InvalidOperationException(button.Text + " cannot be tapped");
             }
-            ((IButtonController)button).SendClicked();
+            Looper.MainLooper.Send(_ => ((IButtonController)button).SendClicked(), null);
         }
 
         public static void Tap(Page page, string toolbarItemText)
         {
-            ((IMenuItemController)page.ToolbarItems.First(i => i.Text == toolbarItemText)).Activate();
+            Looper.MainLooper.Send(_ => ((IMenuItemController)page.ToolbarItems.First(i => i.Text == toolbarItemText)).Activate(), null);
         }
 
         /// <summary>

@@ -94,7 +94,7 @@ namespace SelleLio.Tests
             {
                 var sign = Open(viewModel, id);
                 Assert.IsType(page, sign);
-                Assert.Equal(Stored(id).ScriptKey, sign.Title);
+                WaitUntil(() => sign.Title == Stored(id).ScriptKey, "the sign page's title");
                 Close(sign);
             }
         }

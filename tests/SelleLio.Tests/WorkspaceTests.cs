@@ -51,7 +51,7 @@ namespace SelleLio.Tests
         public void WorkspaceShowsThePatientsTabsByPermission()
         {
             var workspace = OpenPatient(101);
-            Assert.Equal(WebApiServer.Store.Patient(101).FullName, workspace.Title);
+            WaitUntil(() => workspace.Title == WebApiServer.Store.Patient(101).FullName, "the patient's name as the title");
             Assert.Equal(new[] { "Profile", "Notes", "OAT Scripts", "Gen Scripts" }, workspace.Children.Select(c => c.Title));
 
             workspace = OpenPatient(101, "dclerk");
