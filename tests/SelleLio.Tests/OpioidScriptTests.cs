@@ -68,6 +68,11 @@ namespace SelleLio.Tests
 
         static StoreScript Stored(string key) => WebApiServer.Store.Scripts.First(s => s.ScriptKey == key);
 
+        /// <summary>
+        /// Whether the cancel page shows its carry and in-stock sections.
+        /// </summary>
+        static bool[] DoseSections(Page page) => new[] { "Carry Doses: ", "In Stock Dosses: " }.Select(title => Find<Label>(page, l => l.Text == title).IsVisible).ToArray();
+
         [Fact]
         public void OatTabListsScriptsThenNoneOrAnError()
         {
@@ -138,20 +143,25 @@ namespace SelleLio.Tests
         {
             OatTab(101, out var tabPage);
             var cancel = OpenCancel(tabPage, "MS1002", out var page);
-            Assert.True(cancel.IsCarryDoseVisible && cancel.IsInStockDoseVisible);
+            Assert.Equal(new[] { true, true }, DoseSections(page));
             cancel.Comments = "Moved away";
             Answer("Yes");
             Tap(Button(page, "Cancel"));
             WaitUntil(() => Stored("MS1002").IsCancelled, "the cancellation");
             Assert.Equal("Patient request: Moved away", Stored("MS1002").CancellationReason);
             Assert.NotNull(Stored("MS1002").InStockCancelType);
+
+            OatTab(101, out tabPage, store => Stored("MS1003").EndDate = Stored("MS1003").StartDate);
+            OpenCancel(tabPage, "MS1003", out page);
+            Assert.Equal(new[] { false, false }, DoseSections(page));
         }
 
         [Fact]
         public void SuboxoneScriptIsCancelledUnlessTheConfirmationIsRefused()
         {
             OatTab(102, out var tabPage);
-            var cancel = OpenCancel(tabPage, "SB1005", out var page);
+            OpenCancel(tabPage, "SB1005", out var page);
+            Assert.Equal(new[] { true, true }, DoseSections(page));
             Answer("No");
             Tap(Button(page, "Cancel"));
             WaitForAlert("Are you sure you want to cancel this script?");

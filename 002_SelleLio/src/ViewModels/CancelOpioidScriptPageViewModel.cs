@@ -149,10 +149,11 @@ namespace SelleLio.ViewModels
             get { return _carryDoses; }
             set
             {
-                // The total is re-notified because its getter counts this list.
+                // The total and its visibility are re-notified because their getters count this list.
                 SetProperty(ref _carryDoses, value, () =>
                 {
                     RaisePropertyChanged(nameof(TotalCarryDoses));
+                    RaisePropertyChanged(nameof(IsCarryDoseVisible));
                 });
             }
         }
@@ -205,6 +206,7 @@ namespace SelleLio.ViewModels
                 SetProperty(ref _inStockDoses, value, () =>
                 {
                     RaisePropertyChanged(nameof(TotalInStockDoses));
+                    RaisePropertyChanged(nameof(IsInStockDoseVisible));
                 });
             }
         }
@@ -358,8 +360,8 @@ namespace SelleLio.ViewModels
 
         /// <summary>
         /// DoseCancelTypes must be non-empty, and both dose handlings default to its first entry.
-        /// CancelDate and CarryDoses each re-notify the totals, so the order of these assignments
-        /// does not matter.
+        /// CancelDate and the dose lists each re-notify the totals and their visibility, so the order
+        /// of these assignments does not matter.
         /// </summary>
         protected void DoPrefill(CancelOpioidScriptPrefillModel prefillModel)
         {
