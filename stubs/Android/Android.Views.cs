@@ -34,6 +34,14 @@ namespace Android.Views
             touchListener = listener;
         }
 
+        /// <summary>
+        /// A touch on the view reaches its touch listener.
+        /// </summary>
+        public bool DispatchTouchEvent(MotionEvent e)
+        {
+            return touchListener != null && touchListener.OnTouch(this, e);
+        }
+
         public void SetBackgroundColor(Android.Graphics.Color color)
         {
         }

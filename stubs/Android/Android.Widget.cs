@@ -1,5 +1,6 @@
-// Stands in for Android.Widget and Android.Text: text views that keep their text and compound
-// drawables, and the layouts the renderers build.
+// Stands in for Android.Widget and Android.Text: text views that keep their text (and tell when it
+// changes) and compound drawables, and the layouts the renderers build.
+using System;
 using Android.Content;
 using Android.Graphics.Drawables;
 using Android.Views;
@@ -18,8 +19,16 @@ namespace Android.Widget
         public string Text
         {
             get => text;
-            set => text = value ?? string.Empty;
+            set
+            {
+                if (text == (value ?? string.Empty))
+                    return;
+                text = value ?? string.Empty;
+                TextChanged?.Invoke(this, EventArgs.Empty);
+            }
         }
+
+        public event EventHandler TextChanged;
 
         public Android.Text.IEditable EditableText => new Editable(this);
 

@@ -43,10 +43,20 @@ namespace Xamarin.Forms
 
     public static class Forms
     {
+        static OSAppTheme requestedTheme = OSAppTheme.Light;
+
         /// <summary>
-        /// The theme the device is set to; a test may set Dark before the app starts or resumes.
+        /// The theme the device is set to; a test may change it, and the activity hears of it.
         /// </summary>
-        public static OSAppTheme RequestedTheme { get; set; } = OSAppTheme.Light;
+        public static OSAppTheme RequestedTheme
+        {
+            get => requestedTheme;
+            set
+            {
+                requestedTheme = value;
+                Looper.MainLooper.Post(_ => Platform.Android.FormsAppCompatActivity.OnThemeChanged(), null);
+            }
+        }
 
         public static void Init(Context activity, Bundle bundle)
         {

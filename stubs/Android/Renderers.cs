@@ -1,6 +1,7 @@
-// Stands in for the renderer and effect bases of Xamarin.Forms.Platform.Android. They exist so the
-// app's renderers and effect compile and can be created (each makes its native control when its
-// element is set); nothing renders.
+// Stands in for the renderers and effect bases of Xamarin.Forms.Platform.Android. The Screen creates
+// the renderers of the views it shows; each makes its native control when its element is set and
+// attaches the element's effects to it. Nothing is drawn, but for the canvas view
+// (SKCanvasViewRenderer); the text inputs keep their native text and the element's Text alike.
 using System;
 using System.ComponentModel;
 using Android.Content;
@@ -10,6 +11,9 @@ using Xamarin.Forms.Internals;
 using AColor = Android.Graphics.Color;
 using AView = Android.Views.View;
 using AWebView = Android.Webkit.WebView;
+
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Entry), typeof(Xamarin.Forms.Platform.Android.EntryRenderer))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Editor), typeof(Xamarin.Forms.Platform.Android.EditorRenderer))]
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -32,7 +36,7 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public class VisualElementRenderer<TElement> : ViewGroup, IVisualElementRenderer where TElement : VisualElement
+    public class VisualElementRenderer<TElement> : ViewGroup, IVisualElementRenderer, IEffectControlProvider where TElement : VisualElement
     {
         protected VisualElementRenderer(Context context) : base(context)
         {
@@ -53,6 +57,18 @@ namespace Xamarin.Forms.Platform.Android
             if (Element != null)
                 Element.PropertyChanged += OnElementPropertyChanged;
             OnElementChanged(new ElementChangedEventArgs<TElement>(oldElement, Element));
+            EffectUtilities.RegisterEffectControlProvider(this, oldElement, element);
+        }
+
+        void IEffectControlProvider.RegisterEffect(Effect effect)
+        {
+            if (effect is PlatformEffect platformEffect)
+                OnRegisterEffect(platformEffect);
+        }
+
+        protected virtual void OnRegisterEffect(PlatformEffect effect)
+        {
+            effect.SetContainer(this);
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
@@ -75,6 +91,13 @@ namespace Xamarin.Forms.Platform.Android
         protected void SetNativeControl(TNativeView control)
         {
             Control = control;
+            AddView(control);
+        }
+
+        protected override void OnRegisterEffect(PlatformEffect effect)
+        {
+            base.OnRegisterEffect(effect);
+            effect.SetControl(Control);
         }
     }
 
@@ -99,17 +122,47 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    public class EditorRenderer : ViewRenderer<Editor, FormsEditText>
+    /// <summary>
+    /// An Entry or Editor on a FormsEditText: the native text follows the element's Text, and an
+    /// edit of the native text goes back to it.
+    /// </summary>
+    public class InputViewRenderer<TView> : ViewRenderer<TView, FormsEditText> where TView : InputView
     {
-        public EditorRenderer(Context context) : base(context)
+        protected InputViewRenderer(Context context) : base(context)
         {
         }
 
-        protected override void OnElementChanged(ElementChangedEventArgs<Editor> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<TView> e)
         {
             if (Control == null && e.NewElement != null)
+            {
                 SetNativeControl(new FormsEditText(Context));
+                Control.TextChanged += (sender, args) => ((IElementController)Element).SetValueFromRenderer(InputView.TextProperty, Control.Text);
+            }
+            if (e.NewElement != null)
+                Control.Text = e.NewElement.Text;
             base.OnElementChanged(e);
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == InputView.TextProperty.PropertyName)
+                Control.Text = Element.Text;
+        }
+    }
+
+    public class EntryRenderer : InputViewRenderer<Entry>
+    {
+        public EntryRenderer(Context context) : base(context)
+        {
+        }
+    }
+
+    public class EditorRenderer : InputViewRenderer<Editor>
+    {
+        public EditorRenderer(Context context) : base(context)
+        {
         }
     }
 
@@ -129,6 +182,11 @@ namespace Xamarin.Forms.Platform.Android
 
     public class CellRenderer : IRegisterable
     {
+        public AView GetCell(Cell item, AView convertView, ViewGroup parent, Context context)
+        {
+            return GetCellCore(item, convertView, parent, context);
+        }
+
         protected virtual AView GetCellCore(Cell item, AView convertView, ViewGroup parent, Context context)
         {
             return new LinearLayout(context);
@@ -167,14 +225,27 @@ namespace Xamarin.Forms.Platform.Android
 
     public static class Platform
     {
+        static readonly BindableProperty RendererProperty = BindableProperty.CreateAttached("Renderer", typeof(IVisualElementRenderer), typeof(Platform), null);
+
         /// <summary>
         /// The renderer exported for the element's type (or the nearest base type), given the element.
         /// </summary>
         public static IVisualElementRenderer CreateRendererWithContext(VisualElement element, Context context)
         {
             var renderer = Registrar.Registered.GetHandlerForObject<IVisualElementRenderer>(element, context) ?? new DefaultRenderer(context);
+            SetRenderer(element, renderer);
             renderer.SetElement(element);
             return renderer;
+        }
+
+        public static IVisualElementRenderer GetRenderer(VisualElement element)
+        {
+            return (IVisualElementRenderer)element.GetValue(RendererProperty);
+        }
+
+        public static void SetRenderer(VisualElement element, IVisualElementRenderer renderer)
+        {
+            element.SetValue(RendererProperty, renderer);
         }
     }
 }

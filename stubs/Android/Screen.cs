@@ -1,10 +1,13 @@
 // Stands in for what the Android platform shows: the page on top, alerts and action sheets. It
 // prints each page that comes on top and each dialog, and answers dialogs from a queue that a
-// driver or test fills (with nothing queued, as the cancel button would).
+// driver or test fills (with nothing queued, as the cancel button would). It creates the renderers
+// of the pages it shows, as the platform does, and drops them when a page leaves.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Android.Content;
+using Android.OS;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Android
@@ -16,6 +19,9 @@ namespace Xamarin.Forms.Platform.Android
         static Application application;
         static Page shownPage;
         static Timer poll;
+        static int polling;
+        static Context context;
+        static readonly Dictionary<Page, List<IVisualElementRenderer>> rendered = new Dictionary<Page, List<IVisualElementRenderer>>();
 
         /// <summary>
         /// Answers for the coming alerts and action sheets, in order: a button's text. An alert is
@@ -57,10 +63,11 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>
         /// Called when the activity loads the application: shows its pages from now on.
         /// </summary>
-        internal static void Start(Application app)
+        internal static void Start(Application app, Context activity)
         {
             lock (gate)
             {
+                context = activity;
                 if (application == null)
                 {
                     MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, args) => ShowAlert(args));
@@ -80,31 +87,79 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
-        /// Prints the page on top if it changed since last time.
+        /// On the main thread: prints the page on top if it changed since last time, and renders it.
         /// </summary>
         public static void Refresh()
         {
+            if (!Looper.MainLooper.IsCurrentThread)
+            {
+                Looper.MainLooper.Send(_ => Refresh(), null);
+                return;
+            }
             if (application == null)
                 return;
-            EnablePages(application);
+            var live = new HashSet<Page>();
+            EnablePages(application, live);
             lock (gate)
             {
                 var page = TopPage;
                 if (page != null && page != shownPage)
                     Console.WriteLine(string.IsNullOrEmpty(page.Title) ? $"Screen: ({page.GetType().Name})" : $"Screen: {page.Title} ({page.GetType().Name})");
                 shownPage = page;
+                Render(page, live);
             }
         }
 
         static void Poll()
         {
-            try
+            if (Interlocked.Exchange(ref polling, 1) == 0)
+                Looper.MainLooper.Post(_ =>
+                {
+                    polling = 0;
+                    Refresh();
+                }, null);
+        }
+
+        /// <summary>
+        /// Renders the page on top and the pages that hold it, as the platform does: the renderer of
+        /// each page and view whose type has an exported renderer (of a page that holds the top
+        /// one, of that page alone) and of each view that carries effects, which attach to that
+        /// renderer; the renderer of each exported table cell makes its cell. A page that is no
+        /// longer in the app drops its renderers, and their effects detach.
+        /// </summary>
+        static void Render(Page top, HashSet<Page> live)
+        {
+            foreach (var left in rendered.Keys.Where(page => !live.Contains(page)).ToList())
             {
-                Refresh();
+                foreach (var renderer in rendered[left])
+                {
+                    renderer.Element.EffectControlProvider = null;
+                    Platform.SetRenderer(renderer.Element, null);
+                }
+                rendered.Remove(left);
             }
-            catch (InvalidOperationException)
+            for (var page = top; page != null && !rendered.ContainsKey(page); page = page.Parent as Page)
             {
-                // The pages changed while being looked at; the next tick looks again.
+                var renderers = rendered[page] = new List<IVisualElementRenderer>();
+                var elements = page == top ? new Element[] { page }.Concat(Descendants(page)) : new Element[] { page };
+                foreach (var element in elements)
+                {
+                    if (element is VisualElement visual && (Registrar.Registered.GetHandlerTypeForObject(visual) != null || visual.Effects.Count > 0))
+                        renderers.Add(Platform.CreateRendererWithContext(visual, context));
+                    if (element is TableView table)
+                        foreach (var cell in table.Root.SelectMany(section => section))
+                            Registrar.Registered.GetHandlerForObject<CellRenderer>(cell)?.GetCell(cell, null, null, context);
+                }
+            }
+        }
+
+        static IEnumerable<Element> Descendants(Element element)
+        {
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                yield return child;
+                foreach (var descendant in Descendants(child))
+                    yield return descendant;
             }
         }
 
@@ -139,19 +194,24 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
-        /// A page shows its dialogs only once the platform has it, so every page shown is enabled.
+        /// A page shows its dialogs only once the platform has it, so every page shown is enabled;
+        /// each is added to <paramref name="pages"/> if given.
         /// </summary>
-        static void EnablePages(Element element)
+        static void EnablePages(Element element, HashSet<Page> pages = null)
         {
-            if (element is Page page && !page.IsPlatformEnabled)
-                page.IsPlatformEnabled = true;
+            if (element is Page page)
+            {
+                if (!page.IsPlatformEnabled)
+                    page.IsPlatformEnabled = true;
+                pages?.Add(page);
+            }
             foreach (var child in ((IElementController)element).LogicalChildren.OfType<Page>().ToList())
-                EnablePages(child);
+                EnablePages(child, pages);
             if (element is Application app && app.MainPage != null)
             {
-                EnablePages(app.MainPage);
+                EnablePages(app.MainPage, pages);
                 foreach (var modal in app.MainPage.Navigation.ModalStack.ToList())
-                    EnablePages(modal);
+                    EnablePages(modal, pages);
             }
         }
 

@@ -215,6 +215,8 @@ namespace WebApi
         public List<string> Requisitions { get; set; } = new List<string>();
         public string HomePhone { get; set; }
         public string PostalCode { get; set; }
+        public string Province { get; set; }
+        public bool IsConsentToBeContacted { get; set; }
         public string EmergencyContact { get; set; }
         public PatientType Classification { get; set; }
         public string AlertMessage { get; set; }
@@ -229,6 +231,12 @@ namespace WebApi
         /// The urine sample days as day numbers 1 (Sunday) to 7, e.g. "25" for Monday and Thursday.
         /// </summary>
         public string UrineDays { get; set; }
+
+        /// <summary>
+        /// The sample schedule's colour (null: none) and its description.
+        /// </summary>
+        public SampleScheduleColor? SampleScheduleColour { get; set; }
+        public string SampleScheduleDescription { get; set; }
         public int SamplePeriodWeeks { get; set; } = 1;
         public int? LastSampleDaysAgo { get; set; }
 

@@ -149,6 +149,11 @@ namespace SelleLio.Tests
             return login;
         }
 
+        /// <summary>
+        /// Types into an Entry or Editor on the main thread, as the keyboard does.
+        /// </summary>
+        public static void Type(InputView input, string text) => Looper.MainLooper.Send(_ => input.Text = text, null);
+
         public static Button Button(Page page, string text) => Find<Button>(page, b => b.Text == text);
 
         public static void Tap(Button button)

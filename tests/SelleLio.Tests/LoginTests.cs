@@ -1,4 +1,6 @@
 using System.Linq;
+using Android.OS;
+using Android.Views;
 using SelleLio.ViewModels;
 using SelleLio.Views;
 using WebApi;
@@ -27,6 +29,21 @@ namespace SelleLio.Tests
 
             login.FindByName<Entry>("txtUserName").Text = "doctor";
             Assert.True(loginButton.IsEnabled);
+        }
+
+        [Fact]
+        public void ClearIconOfTheUserNameEmptiesIt()
+        {
+            Start();
+            var userName = WaitFor<LoginPage>().FindByName<Entry>("txtUserName");
+            WaitUntil(() => userName.IsEnabled, "the credential form");
+            Type(userName, "amorgan");
+            var native = ((EntryRenderer)Platform.GetRenderer(userName)).Control;
+            Assert.NotNull(native.GetCompoundDrawables()[2]);
+
+            Looper.MainLooper.Send(_ => native.DispatchTouchEvent(new MotionEvent { Action = MotionEventActions.Up, RawX = native.Right - 10 }), null);
+            Assert.Equal("", userName.Text);
+            Assert.Null(native.GetCompoundDrawables()[2]);
         }
 
         [Fact]

@@ -96,11 +96,14 @@ namespace SelleLio.Tests
             {
                 Forms.RequestedTheme = OSAppTheme.Dark;
                 Start();
+                var login = WaitFor<LoginPage>();
                 Assert.IsType<DarkTheme>(Application.Current.Resources.MergedDictionaries.Single());
+                Assert.Equal(Color.FromHex("#161616"), login.BackgroundColor);
                 Activity.Pause();
                 Forms.RequestedTheme = OSAppTheme.Light;
                 Activity.Resume();
                 Assert.IsType<LightTheme>(Application.Current.Resources.MergedDictionaries.Single());
+                Assert.Equal(Color.FromHex("#efefef"), login.BackgroundColor);
             }
             finally
             {

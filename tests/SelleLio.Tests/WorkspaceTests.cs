@@ -2,14 +2,18 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Android.Content;
+using Android.OS;
 using SelleLio.Custom;
 using SelleLio.Infrastructure.Enums;
 using SelleLio.Models;
 using SelleLio.ViewModels;
 using SelleLio.Views;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using WebApi;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 using static SelleLio.Tests.Driver;
 
@@ -76,6 +80,20 @@ namespace SelleLio.Tests
             WaitUntil(() => Launcher.Opened.Count == 2, "the call and the mail");
             Assert.Equal("tel:" + viewModel.PatientDashboard.Demographics.HomePhone.Replace(" ", ""), Launcher.Opened[0]);
             Assert.Equal("mailto:" + viewModel.PatientDashboard.Demographics.EmailAddress, Launcher.Opened[1]);
+            Assert.Equal(SKColors.Blue, SampleScheduleColour(profile));
+
+            profile = (PatientProfilePage)OpenPatient(108).Children[0];
+            WaitUntil(() => ((PatientProfilePageViewModel)profile.BindingContext).Photo != null, "the dashboard of a patient without a sample schedule");
+            Assert.Equal(0, SampleScheduleColour(profile).Alpha);
+        }
+
+        /// <summary>
+        /// The colour painted in the middle of the profile's sample schedule canvas.
+        /// </summary>
+        static SKColor SampleScheduleColour(PatientProfilePage profile)
+        {
+            var image = WaitFor(() => ((SKCanvasViewRenderer)Platform.GetRenderer(Find<SKCanvasView>(profile)))?.Image, "the drawn canvas");
+            return SKBitmap.FromImage(image).GetPixel(image.Width / 2, image.Height / 2);
         }
 
         [Fact]
@@ -151,21 +169,32 @@ namespace SelleLio.Tests
             WaitUntil(() => note.IsEditable, "the note form");
             Assert.False(note.SaveCommand.CanExecute());
 
-            string inserted = null;
-            Find<SmartEditor>(page).OnInsertingText += (sender, e) => inserted = e.Text;
-            note.GoQuickTextCommand.Execute();
-            var quickText = (QuickTextPageViewModel)WaitFor<QuickTextPage>().BindingContext;
-            var first = WaitFor(() => quickText.QuickText.FirstOrDefault(), "the quick texts");
-            quickText.DoQuickTextCommand.Execute(first);
-            WaitUntil(() => inserted == first.PlainText, "the quick text in the editor");
-
-            WaitFor<CreateTextNotePage>();
-            note.NoteContent = "Seen today; dose unchanged.";
+            var editor = Find<SmartEditor>(page);
+            Type(editor, "Seen at the Kingsway drop-in. ");
+            var expected = "Seen at the Kingsway drop-in. " + PickQuickText(page, 0) + PickQuickText(page, 1);
+            WaitUntil(() => editor.Text == expected, "the quick texts in the editor");
             WaitUntil(() => notes.IsNotBusy, "the notes tab to settle");
-            note.SaveCommand.Execute();
+            WaitUntil(() => note.SaveCommand.CanExecute(), "Save to be enabled");
+            Tap(page, "Save");
             WaitFor<PatientWorkspacePage>();
-            var stored = WaitFor(() => WebApiServer.Store.Notes.FirstOrDefault(n => n.PatientId == 101 && n.Text == "Seen today; dose unchanged."), "the stored note");
+            var stored = WaitFor(() => WebApiServer.Store.Notes.FirstOrDefault(n => n.PatientId == 101 && n.Text == expected), "the stored note");
             WaitUntil(() => notes.Notes.Any(n => n.Key == stored.Key), "the new note in the list");
+        }
+
+        /// <summary>
+        /// Taps Quick Text, then the row of the Quick Text page; returns the text of that row.
+        /// </summary>
+        static string PickQuickText(CreateTextNotePage page, int row)
+        {
+            var button = Button(page, "Quick Text");
+            WaitUntil(() => button.IsEnabled, "Quick Text to be enabled");
+            Tap(button);
+            var quickTextPage = WaitFor<QuickTextPage>();
+            var quickText = (QuickTextPageViewModel)quickTextPage.BindingContext;
+            var text = WaitFor(() => quickText.QuickText.ElementAtOrDefault(row), "the quick texts").PlainText;
+            Looper.MainLooper.Send(_ => Find<ListView>(quickTextPage).NotifyRowTapped(row, null), null);
+            WaitFor<CreateTextNotePage>();
+            return text;
         }
     }
 }

@@ -28,6 +28,14 @@ namespace SelleLio.Views
         {
             InitializeComponent();
 
+            // The sample schedule colour comes with the dashboard, so the canvas is painted again
+            // when it arrives.
+            ViewModel.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(PatientProfilePageViewModel.PatientDashboard))
+                    sampleScheduleColourCanvas.InvalidateSurface();
+            };
+
             homePhoneLabel.GestureRecognizers.Add(new TapGestureRecognizer()
             {
                 Command = new Command(async () =>
