@@ -21,9 +21,10 @@ namespace Android.Widget
             get => text;
             set
             {
-                if (text == (value ?? string.Empty))
+                value = value ?? string.Empty;
+                if (text == value)
                     return;
-                text = value ?? string.Empty;
+                text = value;
                 TextChanged?.Invoke(this, EventArgs.Empty);
             }
         }
