@@ -84,6 +84,8 @@ namespace SelleLio.Tests
             var form = OpenNewAppointment(viewModel);
             int before = WebApiServer.Store.Appointments.Count;
             form.ScheduleDate = DateTime.Today.AddDays(-1);
+            // Within the provider's working hours, whatever the time of day the test runs.
+            form.ScheduleTime = TimeSpan.FromHours(10);
             for (int i = 0; i < 4; i++)
             {
                 Answer("Yes");
@@ -101,6 +103,8 @@ namespace SelleLio.Tests
             var form = OpenNewAppointment(viewModel);
             int before = WebApiServer.Store.Appointments.Count;
             form.ScheduleDate = DateTime.Today.AddDays(-1);
+            // Within the provider's working hours, whatever the time of day the test runs.
+            form.ScheduleTime = TimeSpan.FromHours(10);
             Answer("No");
             Tap(Top, "Save");
             WaitForAlert("in the past");
