@@ -142,8 +142,8 @@ namespace SelleLio.Tests
             Start();
             var login = WaitFor<LoginPage>();
             WaitUntil(() => login.FindByName<Entry>("txtUserName").IsEnabled, "the credential form");
-            login.FindByName<Entry>("txtUserName").Text = userName;
-            login.FindByName<Entry>("txtPassword").Text = password;
+            Type(login.FindByName<Entry>("txtUserName"), userName);
+            Type(login.FindByName<Entry>("txtPassword"), password);
             Answer(biometrics);
             Tap(Button(login, "Login"));
             return login;

@@ -45,7 +45,7 @@ namespace SelleLio.Tests
         static ConfirmAutoDetectedMedsPageViewModel Save(string comments)
         {
             var form = WaitFor<CreateGeneralScriptPage>();
-            form.FindByName<SmartEditor>("editor").Text = comments;
+            Type(form.FindByName<SmartEditor>("editor"), comments);
             WaitUntil(() => !form.ViewModel.IsBusy, "the form to settle");
             Tap(form, "Save");
             var confirm = WaitFor<ConfirmAutoDetectedMedsPage>().ViewModel;
@@ -94,7 +94,7 @@ namespace SelleLio.Tests
             ((IButtonController)Row<ImageButton>(0)).SendClicked();
             var edit = WaitFor<EditMedicationCommentPage>();
             WaitUntil(() => ((EditMedicationCommentPageViewModel)edit.BindingContext).CurrentMedicationComment != null, "the comment");
-            Find<Editor>(edit).Text = "Causes drowsiness";
+            Type(Find<Editor>(edit), "Causes drowsiness");
             Tap(edit, "Save");
             WaitFor<ConfirmAutoDetectedMedsPage>();
             WaitUntil(() => med.MedicationComment == "Causes drowsiness", "the edited comment");
@@ -126,7 +126,7 @@ namespace SelleLio.Tests
             var form = NewScript(103, out var tab);
             Tap(Button(Top, "Change"));
             var picker = WaitFor<PharmacySelectionPage>();
-            Find<Entry>(picker).Text = "OAKVILLE";
+            Type(Find<Entry>(picker), "OAKVILLE");
             var pharmacies = ((PharmacySelectionPageViewModel)picker.BindingContext).MatchingPharmacies;
             Assert.Equal("Oakville Care Pharmacy", Assert.Single(pharmacies).Name);
             Find<ListView>(picker).NotifyRowTapped(0, null);

@@ -24,10 +24,10 @@ namespace SelleLio.Tests
             var loginButton = Button(login, "Login");
             WaitUntil(() => login.FindByName<Entry>("txtUserName").IsEnabled, "the credential form");
             Assert.True(login.FindByName<Entry>("txtUserName").IsVisible);
-            login.FindByName<Entry>("txtPassword").Text = "secret";
+            Type(login.FindByName<Entry>("txtPassword"), "secret");
             Assert.False(loginButton.IsEnabled);
 
-            login.FindByName<Entry>("txtUserName").Text = "doctor";
+            Type(login.FindByName<Entry>("txtUserName"), "doctor");
             Assert.True(loginButton.IsEnabled);
         }
 
@@ -93,9 +93,9 @@ namespace SelleLio.Tests
             var login = SignIn("bcarter");
             var code = login.FindByName<Entry>("txtTwoFactorCode");
             WaitUntil(() => code.IsVisible, "the two-factor code");
-            code.Text = "24681a";
+            Type(code, "24681a");
             Assert.False(Button(login, "Login").IsEnabled);
-            code.Text = "246810";
+            Type(code, "246810");
             Answer("No");
             Tap(Button(login, "Login"));
             WaitFor<MainPage>();
@@ -107,7 +107,7 @@ namespace SelleLio.Tests
             var login = SignIn("bcarter");
             var code = login.FindByName<Entry>("txtTwoFactorCode");
             WaitUntil(() => code.IsVisible, "the two-factor code");
-            code.Text = "111111";
+            Type(code, "111111");
             Tap(Button(login, "Login"));
             WaitForAlert("Login failure");
         }
@@ -118,7 +118,7 @@ namespace SelleLio.Tests
             var login = SignIn("bcarter");
             WaitUntil(() => login.FindByName<Entry>("txtTwoFactorCode").IsVisible, "the two-factor code");
             ((LoginPageViewModel)login.BindingContext).UseRecoveryCodeCommand.Execute();
-            login.FindByName<Entry>("txtTwoFactorRecoveryCode").Text = "RC4T8W1Z";
+            Type(login.FindByName<Entry>("txtTwoFactorRecoveryCode"), "RC4T8W1Z");
             Answer("No");
             Tap(Button(login, "Login"));
             WaitFor<MainPage>();

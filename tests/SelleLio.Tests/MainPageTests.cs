@@ -30,11 +30,11 @@ namespace SelleLio.Tests
             Assert.Equal(viewModel.Patients.Count, viewModel.Patients.Select(p => p.Id).Distinct().Count());
 
             var name = viewModel.Patients[0].LastName;
-            Find<Entry>(page).Text = name;
+            Type(Find<Entry>(page), name);
             Tap(Button(page, "Search"));
             WaitUntil(() => !viewModel.IsBusy && viewModel.Patients.Count > 0 && viewModel.Patients.All(p => p.FullName.Contains(name)), "the matching patients");
 
-            Find<Entry>(page).Text = "nobody-by-this-name";
+            Type(Find<Entry>(page), "nobody-by-this-name");
             Tap(Button(page, "Search"));
             WaitUntil(() => !viewModel.IsBusy && viewModel.Patients.Count == 0, "no match");
         }
@@ -46,8 +46,8 @@ namespace SelleLio.Tests
             Device.SetIdiom(TargetIdiom.Tablet);
             var login = WaitFor<LoginPage>();
             WaitUntil(() => login.FindByName<Entry>("txtUserName").IsEnabled, "the credential form");
-            login.FindByName<Entry>("txtUserName").Text = "amorgan";
-            login.FindByName<Entry>("txtPassword").Text = "Passw0rd!";
+            Type(login.FindByName<Entry>("txtUserName"), "amorgan");
+            Type(login.FindByName<Entry>("txtPassword"), "Passw0rd!");
             Answer("No");
             Tap(Button(login, "Login"));
             WaitFor<PatientWorkspaceNoContentPage>();

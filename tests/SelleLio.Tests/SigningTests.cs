@@ -25,7 +25,7 @@ namespace SelleLio.Tests
             {
                 var code = login.FindByName<Entry>("txtTwoFactorCode");
                 WaitUntil(() => code.IsVisible, "the two-factor code");
-                code.Text = "246810";
+                Type(code, "246810");
                 Tap(Button(login, "Login"));
             }
             var page = WaitFor<MainPage>();

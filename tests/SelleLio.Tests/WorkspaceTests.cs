@@ -35,7 +35,7 @@ namespace SelleLio.Tests
             var main = WaitFor<MainPage>();
             var viewModel = (MainPageViewModel)main.BindingContext;
             WaitUntil(() => viewModel.NumberOfRecordsLabel != null, "the first patients");
-            Find<Entry>(main).Text = WebApiServer.Store.Patient(patientId).LastName;
+            Type(Find<Entry>(main), WebApiServer.Store.Patient(patientId).LastName);
             Tap(Button(main, "Search"));
             var patient = WaitFor(() => viewModel.Patients.FirstOrDefault(p => p.Id == patientId), "the patient");
             viewModel.ShowPatientCommand.Execute(patient);
