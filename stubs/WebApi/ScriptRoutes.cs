@@ -52,9 +52,6 @@ namespace WebApi
 
             app.MapPost("/patients/{p:int}/scripts/" + Kinds + "/{s:int}/auto-sign", (HttpContext context, int p, string kind, int s) =>
                 AutoSign(context, p, kind, s));
-            // The app sends the cannabinoid auto-sign with an extra "methadone" segment.
-            app.MapPost("/patients/{p:int}/scripts/cannabinoid/methadone/{s:int}/auto-sign", (HttpContext context, int p, int s) =>
-                AutoSign(context, p, "cannabinoid", s));
 
             // Body: {"signature": "<base64 PNG>"}.
             app.MapPost("/patients/{p:int}/scripts/" + Kinds + "/{s:int}/sign", async (HttpContext context, int p, string kind, int s) =>

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Android.OS;
 using SelleLio.Models;
 using SelleLio.ViewModels;
 using SelleLio.Views;
@@ -94,6 +95,42 @@ namespace SelleLio.Tests
             WaitFor<MainPage>();
             Assert.Equal(before + 1, WebApiServer.Store.Appointments.Count);
             Assert.Contains(Xamarin.Forms.Platform.Android.Screen.Alerts, a => a.Contains("in the past"));
+        }
+
+        [Fact]
+        public void AnotherProvidersClinicIsSavedAndASecondTapOfSaveIsIgnored()
+        {
+            var viewModel = DaySheet(out _);
+            var form = OpenNewAppointment(viewModel);
+            var page = WaitFor<CreateAppointmentPage>();
+            form.ScheduleDate = DateTime.Today.AddDays(1);
+            // Within the provider's working hours, whatever the time of day the test runs.
+            form.ScheduleTime = TimeSpan.FromHours(10);
+            var clinics = Find<Picker>(page, p => p.ItemsSource == form.Clinics);
+            var roles = Find<Picker>(page, p => p.ItemsSource == form.Roles);
+            var providers = Find<Picker>(page, p => p.ItemsSource == form.Providers);
+            Looper.MainLooper.Send(_ =>
+            {
+                clinics.SelectedItem = form.Clinics.First(c => c.ClinicId == 2);
+                roles.SelectedItem = form.Roles.First(r => r.RoleID == 2);
+                providers.SelectedItem = form.Providers.Single();
+            }, null);
+            Assert.Equal(1, form.Clinic.ClinicId);
+
+            int before = WebApiServer.Store.Appointments.Count;
+            for (int i = 0; i < 4; i++)
+            {
+                Answer("Yes");
+            }
+            lock (WebApiServer.Store.Sync)
+            {
+                Tap(page, "Save");
+                Tap(page, "Save");
+            }
+            WaitFor<MainPage>();
+            WaitUntil(() => WebApiServer.QuietFor(TimeSpan.FromMilliseconds(600)), "the server to be idle");
+            Assert.Equal(before + 1, WebApiServer.Store.Appointments.Count);
+            Assert.Equal(1, WebApiServer.Store.Appointments.Last().ClinicId);
         }
 
         [Fact]

@@ -171,6 +171,17 @@ namespace SelleLio.Tests
         }
 
         /// <summary>
+        /// The server forgets every session, as when it restarts, so each later call answers 401.
+        /// </summary>
+        public static void ServerEndsSessions()
+        {
+            lock (WebApiServer.Store.Sync)
+            {
+                WebApiServer.Store.Sessions.Clear();
+            }
+        }
+
+        /// <summary>
         /// Queues the answer for the next alert or action sheet.
         /// </summary>
         public static void Answer(string button) => Screen.Answers.Enqueue(button);

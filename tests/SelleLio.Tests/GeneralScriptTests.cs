@@ -107,6 +107,27 @@ namespace SelleLio.Tests
         }
 
         [Fact]
+        public void CommentAndScriptThatFailToSaveShowTheirAlerts()
+        {
+            NewScript(103, out _);
+            var confirm = Save("Gabapentin 300 mg at bedtime");
+            ((IButtonController)Row<ImageButton>(0)).SendClicked();
+            var edit = WaitFor<EditMedicationCommentPage>();
+            WaitUntil(() => ((EditMedicationCommentPageViewModel)edit.BindingContext).CurrentMedicationComment != null, "the comment");
+            Type(Find<Editor>(edit), "Take with food");
+            ServerEndsSessions();
+            Tap(edit, "Save");
+            WaitForAlert("Medication comment save error | AuthenticationLost");
+            Assert.Same(edit, Top);
+
+            Tap(edit, "Cancel");
+            WaitFor<ConfirmAutoDetectedMedsPage>();
+            Tap(Top, "Confirm");
+            WaitForAlert("Script creation error | AuthenticationLost");
+            WaitUntil(() => !confirm.IsBusy, "the failed save to end");
+        }
+
+        [Fact]
         public void QuickMedReplacesTheComments()
         {
             var form = NewScript(103, out _);
@@ -199,7 +220,20 @@ namespace SelleLio.Tests
         public void AllMedicationsAreCancelled()
         {
             var tab = GenScripts(107, out var page);
-            Open(page, tab, 14);
+            var details = Open(page, tab, 14);
+            Stored(14).IsCancelled = true;
+            try
+            {
+                Answer("Yes");
+                Tap(Button(Top, "Cancel All"));
+                WaitForAlert("The script is already cancelled");
+                WaitUntil(() => !details.IsBusy, "the failed cancel to end");
+                Assert.All(details.Script.Medications, m => Assert.False(m.IsCancelled));
+            }
+            finally
+            {
+                Stored(14).IsCancelled = false;
+            }
             Answer("Yes");
             Tap(Button(Top, "Cancel All"));
             WaitFor(() => tab.Scripts.OfType<GeneralScriptModel>().FirstOrDefault(s => s.Id == 14 && s.IsCancelled), "the cancelled script");
@@ -215,6 +249,7 @@ namespace SelleLio.Tests
             Assert.True(confirm.ShowNoMedMessage);
             Tap(Top, "Cancel");
             var form = WaitFor<CreateGeneralScriptPage>();
+            WaitUntil(() => !form.ViewModel.IsBusy, "the form to settle");
 
             Answer("No");
             Tap(form, "Cancel");

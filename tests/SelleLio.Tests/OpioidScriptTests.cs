@@ -79,6 +79,9 @@ namespace SelleLio.Tests
             var tab = OatTab(101, out _);
             Assert.Equal(new[] { "MS1003", "MS1002", "MS1001" }, tab.Scripts.Select(s => s.ScriptKey));
             Assert.True(Row(tab, "MS1002").PrintIcon);
+            ServerEndsSessions();
+            tab.RefreshCommand.Execute();
+            WaitFor(() => tab.Scripts.FirstOrDefault(s => s.Overview == "Error loading scripts."), "the error row after a refresh");
 
             tab = OatTab(107, out var page);
             Assert.Equal("The patient has no scripts", tab.Scripts.Single().Overview);
@@ -132,8 +135,16 @@ namespace SelleLio.Tests
         public void MultiPharmacySeriesIsPrintedRemotely()
         {
             OatTab(105, out var tabPage, store => store.Scripts.Where(s => s.SeriesId == 2).ToList().ForEach(s => s.IsSigned = true));
+            var page = Open<MethadoneScriptPage>(tabPage, "MS1009");
+            foreach (var button in new[] { "Fax", "Print" })
+            {
+                Answer("Cancel");
+                Tap(Button(page, button));
+                WaitUntil(() => !((BaseViewModel)page.BindingContext).IsBusy, "the cancelled " + button);
+            }
+            Assert.Empty(WebApiServer.Store.Deliveries);
             Answer("Remote Print As A Multi-Pharmacy Script");
-            Tap(Button(Open<MethadoneScriptPage>(tabPage, "MS1009"), "Print"));
+            Tap(Button(page, "Print"));
             WaitForAlert("The multi pharmacy script MS1009 and all related scripts have been printed remotely");
             Assert.All(WebApiServer.Store.Scripts.Where(s => s.SeriesId == 2), s => Assert.Equal(1, s.PrintCount));
         }
@@ -154,6 +165,22 @@ namespace SelleLio.Tests
             OatTab(101, out tabPage, store => Stored("MS1003").EndDate = Stored("MS1003").StartDate);
             OpenCancel(tabPage, "MS1003", out page);
             Assert.Equal(new[] { false, false }, DoseSections(page));
+        }
+
+        [Fact]
+        public void ScriptCancelledElsewhereShowsItsAlertInsteadOfTheCancelPage()
+        {
+            OatTab(101, out var tabPage);
+            Page page = Open<MethadoneScriptPage>(tabPage, "MS1002");
+            Stored("MS1002").IsCancelled = true;
+            Tap(Button(page, "Cancel"));
+            WaitForAlert("Methadone script cancellation error | The script is already cancelled");
+
+            OatTab(102, out tabPage);
+            page = Open<SuboxoneScriptPage>(tabPage, "SB1005");
+            Stored("SB1005").IsCancelled = true;
+            Tap(Button(page, "Cancel"));
+            WaitForAlert("Suboxone script cancellation error | The script is already cancelled");
         }
 
         [Fact]

@@ -154,6 +154,11 @@ namespace SelleLio.Tests
             var viewModel = UnsignedList();
             var page = Open(viewModel, 9);
             DrawAndSave(page);
+            foreach (var button in new[] { "Fax", "Print" })
+            {
+                Answer("Cancel");
+                Press(page, button);
+            }
             Answer("Fax As A Multi-Pharmacy Script");
             Press(page, "Fax");
             WaitForAlert("all related scripts have been faxed");
@@ -184,6 +189,24 @@ namespace SelleLio.Tests
             Press(page, "Fax");
             WaitForAlert("Suboxone script fax error | The pharmacy of SB1007 has no fax number");
             Assert.Empty(WebApiServer.Store.Deliveries);
+            WaitUntil(() => !((BaseViewModel)page.BindingContext).IsBusy, "the fax to end");
+            Assert.Equal(0, ((SignScriptPageViewModel)page.BindingContext).Model.PrintCount);
+
+            viewModel = UnsignedList();
+            WaitFor(() => viewModel.UnsignedScripts.FirstOrDefault(s => s.Id == 14), "the unsigned general script");
+            ServerEndsSessions();
+            Open(viewModel, 14);
+            WaitForAlert("General script details error | AuthenticationLost");
+
+            page = Open(UnsignedList(), 3);
+            Press(page, "Sign");
+            var signature = WaitFor<SignAndSavePage>();
+            Find<SignaturePadView>(signature).SignaturePadCanvas.AddStroke(new[] { new Point(10, 40), new Point(60, 10) });
+            ServerEndsSessions();
+            Tap(signature, "Save");
+            WaitForAlert("Script signing error | AuthenticationLost");
+            Assert.Same(signature, Top);
+            Assert.False(Stored(3).IsSigned);
         }
     }
 }

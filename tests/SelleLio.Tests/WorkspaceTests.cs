@@ -57,6 +57,7 @@ namespace SelleLio.Tests
             var workspace = OpenPatient(101);
             WaitUntil(() => workspace.Title == WebApiServer.Store.Patient(101).FullName, "the patient's name as the title");
             Assert.Equal(new[] { "Profile", "Notes", "OAT Scripts", "Gen Scripts" }, workspace.Children.Select(c => c.Title));
+            Assert.Equal(3, new[] { workspace.BarBackgroundColor, workspace.SelectedTabColor, workspace.UnselectedTabColor }.Distinct().Count());
 
             workspace = OpenPatient(101, "dclerk");
             WaitUntil(() => workspace.Children.Count == 3, "the tabs of a user without notes");
@@ -126,6 +127,10 @@ namespace SelleLio.Tests
 
             notes.LoadAllNotesCommand.Execute();
             WaitUntil(() => notes.Notes.Count == WebApiServer.Store.Notes.Count(n => n.PatientId == 101), "every note");
+
+            ServerEndsSessions();
+            notes.RefreshCommand.Execute();
+            WaitUntil(() => !notes.IsRefreshing && notes.Notes.SingleOrDefault() == PatientNotesPageViewModel.ErrorLoadingNotes, "the error row");
         }
 
         [Fact]
@@ -179,6 +184,18 @@ namespace SelleLio.Tests
             WaitFor<PatientWorkspacePage>();
             var stored = WaitFor(() => WebApiServer.Store.Notes.FirstOrDefault(n => n.PatientId == 101 && n.Text == expected), "the stored note");
             WaitUntil(() => notes.Notes.Any(n => n.Key == stored.Key), "the new note in the list");
+
+            WaitUntil(() => notes.AddNoteCommand.CanExecute(), "the notes tab to settle");
+            notes.AddNoteCommand.Execute();
+            page = WaitFor<CreateTextNotePage>();
+            note = (CreateTextNotePageViewModel)page.BindingContext;
+            WaitUntil(() => note.IsEditable, "the note form");
+            Type(Find<SmartEditor>(page), "Missed the visit.");
+            WaitUntil(() => note.SaveCommand.CanExecute(), "Save to be enabled");
+            ServerEndsSessions();
+            Tap(page, "Save");
+            WaitForAlert("Note create error | AuthenticationLost");
+            Assert.Same(page, Top);
         }
 
         /// <summary>

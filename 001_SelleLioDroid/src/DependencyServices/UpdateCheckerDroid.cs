@@ -48,8 +48,9 @@ namespace SelleLio.Droid.DependencyServices
 
                 try
                 {
-                    var client = new HttpClient();
-                    string html = client.GetStringAsync(url).GetAwaiter().GetResult();
+                    string html;
+                    using (var client = new HttpClient())
+                        html = client.GetStringAsync(url).GetAwaiter().GetResult();
 
                     // Scrapes the store page's HTML; if the markup changes, the search misses and
                     // the result is "".
@@ -64,9 +65,9 @@ namespace SelleLio.Droid.DependencyServices
                         return "";
 
                     string versionHtml = html.Substring(pos1, pos2 - pos1);
-                    // Skips to the first nonzero digit. A version that starts with 0, such as
-                    // "0.9", loses the leading part.
-                    char[] digits = "123456789".ToCharArray();
+                    // Skips to the first digit, so a version that starts with 0, such as "0.9", is
+                    // kept whole.
+                    char[] digits = "0123456789".ToCharArray();
                     int fromPos = versionHtml.IndexOfAny(digits);
                     if (fromPos == -1)
                         return "";

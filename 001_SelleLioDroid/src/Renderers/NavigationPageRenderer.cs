@@ -37,6 +37,14 @@ namespace SelleLio.Droid.Renderers
             // there.
             if (Device.Idiom == TargetIdiom.Tablet)
             {
+                // The earlier title view is removed first, so it neither stays on screen after
+                // navigation nor stacks under the next page's title view.
+                var childView = toolbar.FindViewById(777);
+                if (childView != null)
+                {
+                    toolbar.RemoveView(childView);
+                }
+
                 if (element != null && element is Views.CustomTitlePage)
                 {
 
@@ -57,14 +65,6 @@ namespace SelleLio.Droid.Renderers
                     toolbar.AddView(layout);
 
                     return;
-                }
-
-                // Any page that is not a CustomTitlePage removes the earlier title view, so it
-                // does not stay on screen after navigation.
-                var childView = toolbar.FindViewById(777);
-                if (childView != null)
-                {
-                    toolbar.RemoveView(childView);
                 }
             }
         }

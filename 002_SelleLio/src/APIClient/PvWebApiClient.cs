@@ -49,6 +49,8 @@ namespace SelleLio.APIClient
                 AutomaticDecompression = DecompressionMethods.Deflate | DecompressionMethods.GZip
             };
 
+            // The client replaced on logout is released with its handler and connections.
+            _httpClient?.Dispose();
             _httpClient = new HttpClient(httpClientHandler);
             // Accept is cleared on the shared defaults so each request carries only the type named
             // by its own accept argument.

@@ -137,8 +137,8 @@ namespace SelleLio.Models
         public DateTime? SampleFixedStartDate { get; set; }
         public DateTime? LastSampleDate { get; set;}
         /// <summary>
-        /// Any period of one week or less is shown as weekly. A longer period needs
-        /// SampleFixedStartDate, because .Value throws when it is null.
+        /// Any period of one week or less is shown as weekly. A longer period with no
+        /// SampleFixedStartDate starts today, as GetNextSampleDate takes it.
         /// </summary>
         public string FixedPeriodicText 
         {
@@ -148,7 +148,7 @@ namespace SelleLio.Models
                 if (SamplePeriodWeeks > 1)
                 {
                     var nextSampleDateText = GetNextSampleDate();
-                    ti = $"Every {SamplePeriodWeeks} weeks starting on {SampleFixedStartDate.Value.ToString("MMM dd, yyyy")}. \nNext sample: {nextSampleDateText}";
+                    ti = $"Every {SamplePeriodWeeks} weeks starting on {(SampleFixedStartDate ?? DateTime.Today).ToString("MMM dd, yyyy")}. \nNext sample: {nextSampleDateText}";
                 }
                 else
                 {

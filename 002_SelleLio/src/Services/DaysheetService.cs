@@ -2,6 +2,7 @@ using SelleLio.APIClient;
 using System;
 using SelleLio.Models;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Linq;
 
@@ -18,9 +19,10 @@ namespace SelleLio.Services
 
         public async Task<IEnumerable<AppointmentModel>> GetAppointments(AppointmentsSearchCriteria searchCriteria)
         {
-            // The date is sent as yyyy-MM-dd, so the time of day is ignored.
+            // The date is sent as yyyy-MM-dd in the Gregorian calendar, so the time of day and the
+            // device's calendar are ignored.
             var appointments = await _apiClient.GetAsync<AppointmentModel[]>("/daysheet/" +
-                searchCriteria.Date.ToString("yyyy-MM-dd") + "/appointments",
+                searchCriteria.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "/appointments",
                 MimeTypes.Json<AppointmentModel[]>());
             return appointments.Where(
                 o => (o.ProviderId == searchCriteria.Provider.Id || searchCriteria.Provider.Id == 0)

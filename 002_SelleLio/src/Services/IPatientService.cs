@@ -14,6 +14,6 @@ namespace SelleLio.Services
         /// <summary>
         /// Returns void, so callers cannot await it or see whether it failed.
         /// </summary>
-        void UpdatePatientActivation(int patientId, bool active);
+        Task UpdatePatientActivation(int patientId, bool active);
     }    
 }

@@ -186,13 +186,12 @@ namespace SelleLio.Services
         }
 
         /// <summary>
-        /// This is async void, so callers cannot await it and any exception from the post is not
-        /// returned to them. It sends no body and expects no body back; the only input is the
-        /// active flag in the query.
+        /// Callers await the returned task, which carries any failure of the post. It sends no
+        /// body and expects no body back; the only input is the active flag in the query.
         /// </summary>
-        public async void UpdatePatientActivation(int patientId, bool active)
+        public Task UpdatePatientActivation(int patientId, bool active)
         {
-            await _apiClient.PostAsync<VoidType, VoidType>(
+            return _apiClient.PostAsync<VoidType, VoidType>(
                 url: string.Format("/patients/{0}/activate-deactivate", patientId),
                 requestMimeType: MimeTypes.None(),
                 requestModel: default(VoidType),

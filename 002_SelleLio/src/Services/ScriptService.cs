@@ -189,14 +189,10 @@ namespace SelleLio.Services
                 requestMimeType: MimeTypes.Json());
         }
 
-        /// <summary>
-        /// This path has an extra methadone segment after cannabinoid, unlike the cannabinoid sign,
-        /// fax and print paths.
-        /// </summary>
         public Task AutosignCannabinoidScript(UnsignedCannabinoidScriptModel scriptModel)
         {
             return _apiClient.PostAsync(
-                url: string.Format("/patients/{0}/scripts/cannabinoid/methadone/{1}/auto-sign",
+                url: string.Format("/patients/{0}/scripts/cannabinoid/{1}/auto-sign",
                     scriptModel.Patient.Id,
                     scriptModel.Id),
                 requestMimeType: MimeTypes.Json());

@@ -33,7 +33,10 @@ namespace SelleLio.ViewModels
                 DoPrefill(await _scriptService.GetCancelMethadoneScriptInfo(Patient, ScriptModel as MethadoneScriptModel));
                 await Task.Delay(500);
             }
-            catch (Exception) { }
+            catch (Exception e)
+            {
+                await _dialogService.DisplayAlertAsync("Methadone script cancellation error", e.Message, "OK");
+            }
             finally { IsBusy = false; }
         }
 

@@ -409,8 +409,9 @@ namespace SelleLio.ViewModels
 
                 await Task.Delay(500);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                await _dialogService.DisplayAlertAsync("Suboxone script cancellation error", e.Message, "OK");
             }
             finally
             {

@@ -171,24 +171,33 @@ namespace SelleLio.ViewModels
 
         private async void Confirm()
         {
-            IsBusy = true;
+            try
+            {
+                IsBusy = true;
 
-            // Only medications the user confirmed are sent, by Id, and unconfirmed ones are
-            // dropped from the script.
-            CurrentGeneralScriptModel.DetectedMedications = AutoDetectedMeds.Where(o => o.IsConfirmed).Select(o => o.Id).ToList();
+                // Only medications the user confirmed are sent, by Id, and unconfirmed ones are
+                // dropped from the script.
+                CurrentGeneralScriptModel.DetectedMedications = AutoDetectedMeds.Where(o => o.IsConfirmed).Select(o => o.Id).ToList();
 
-            await _scriptService.CreateGeneralScript(CurrentGeneralScriptModel);
+                await _scriptService.CreateGeneralScript(CurrentGeneralScriptModel);
 
-            // Published only after CreateGeneralScript completes, so listeners refresh with the
-            // new script present.
-            _eventAggregator.GetEvent<GeneralScriptAddedEvent>().Publish();
+                // Published only after CreateGeneralScript completes, so listeners refresh with the
+                // new script present.
+                _eventAggregator.GetEvent<GeneralScriptAddedEvent>().Publish();
 
-            var parameters = new NavigationParameters();
-            // "created" tells the previous page that the script was made.
-            parameters.Add("created", true);
-            await _navigationService.GoBackAsync(parameters, true, true);
-
-            IsBusy = false;
+                var parameters = new NavigationParameters();
+                // "created" tells the previous page that the script was made.
+                parameters.Add("created", true);
+                await _navigationService.GoBackAsync(parameters, true, true);
+            }
+            catch (Exception e)
+            {
+                await _dialogService.DisplayAlertAsync("Script creation error", e.Message, "OK");
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         private async void Cancel()

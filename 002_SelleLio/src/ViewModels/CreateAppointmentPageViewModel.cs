@@ -273,10 +273,11 @@ namespace SelleLio.ViewModels
         {
             if (Provider != null)
             {
-                // Clinics is replaced on each provider change, but the selected Clinic is kept
-                // when set, so it may not be one of the new provider's clinics.
+                // Clinics is replaced on each provider change, and the selected Clinic is kept
+                // only when the new provider serves it too.
                 Clinics.Clear();
                 Clinics.AddRange(Provider.UserClinics);
+                Clinic = Clinics.FirstOrDefault(o => o.ClinicId == Clinic?.ClinicId);
 
                 if (Clinic == null)
                 {
@@ -385,13 +386,16 @@ namespace SelleLio.ViewModels
             await Submit(CheckInOnSave);
         }
 
-        /// <summary>
-        /// CanExecute is evaluated only when the command is re-queried; the shown code never raises
-        /// CanExecuteChanged when IsBusy changes.
-        /// </summary>
         private bool CanSave()
         {
             return !IsBusy;
+        }
+
+        protected override void OnIsBusyChanged()
+        {
+            base.OnIsBusyChanged();
+            SaveCommand.RaiseCanExecuteChanged();
+            CancelCommand.RaiseCanExecuteChanged();
         }
         #endregion
 

@@ -195,10 +195,9 @@ namespace SelleLio.ViewModels
         protected override void OnIsBusyChanged()
         {
             base.OnIsBusyChanged();
-            // CancelCommand also checks IsBusy but is not re-raised here, so its enabled state may
-            // lag behind IsBusy.
             SaveCommand.RaiseCanExecuteChanged();
             PickPharmacyCommand.RaiseCanExecuteChanged();
+            CancelCommand.RaiseCanExecuteChanged();
         }
 
         protected async void PickPharmacy()

@@ -125,6 +125,10 @@ namespace SelleLio.ViewModels
 
                 await Task.Delay(500);
             }
+            catch (Exception e)
+            {
+                await _dialogService.DisplayAlertAsync("Note create error", e.Message, "OK");
+            }
             finally
 			{
                 IsBusy = false;

@@ -105,6 +105,10 @@ namespace SelleLio.ViewModels
                 await _navigationService.GoBackAsync(parameters);
                 await Task.Delay(500);
             }
+            catch (Exception e)
+            {
+                await _dialogService.DisplayAlertAsync("Medication comment save error", e.Message, "OK");
+            }
             finally
             {
                 IsBusy = false;

@@ -57,7 +57,7 @@ namespace SelleLio.ViewModels
         {
             _userService = userService;
             // LoadUser runs without being awaited, so User may still be null when the cancel
-            // CanExecute checks run.
+            // CanExecute checks run; they re-run once it arrives.
             LoadUser();
             NewFromScriptCommand = new DelegateCommand(NewFromScript, CanNewFromScript);
             CancelScriptCommand = new DelegateCommand(CancelScript, CanCancelScript);
@@ -70,6 +70,8 @@ namespace SelleLio.ViewModels
         private async void LoadUser()
         {
             this.User = await this.UserService.GetLoggedInUser();
+            CancelScriptCommand?.RaiseCanExecuteChanged();
+            CancelAllMedsCommand?.RaiseCanExecuteChanged();
         }
 
         #endregion
@@ -211,7 +213,7 @@ namespace SelleLio.ViewModels
         {
             // Whole-script cancel is offered only when the script holds no medications; scripts
             // with medications use CancelAllMeds.
-            return this.User.Permissions.CanCancelGeneralScripts && this.Script != null && !this.Script.IsCancelled
+            return this.User?.Permissions.CanCancelGeneralScripts == true && this.Script != null && !this.Script.IsCancelled
                 && this.Script.Medications.Count == 0;
         }
 
@@ -252,6 +254,12 @@ namespace SelleLio.ViewModels
                 }
                 catch (Exception e)
                 {
+                    // The medications marked above are active again, so the cancel can be retried.
+                    foreach (GeneralScriptMedicationModel medication in this.Script.Medications.Where(o => o.IsCancelling))
+                    {
+                        medication.IsCancelled = false;
+                        medication.IsCancelling = false;
+                    }
                     await _dialogService.DisplayAlertAsync("General meds script cancellation error. Please try again.", e.Message, "OK");
                 }
                 finally
@@ -264,7 +272,7 @@ namespace SelleLio.ViewModels
         private bool CanCancelAllMeds()
         {
             // Script.Id > 0 excludes unsaved scripts.
-            if (this.User.Permissions.CanCancelGeneralScripts && this.Script != null && this.Script.Id > 0 && 
+            if (this.User?.Permissions.CanCancelGeneralScripts == true && this.Script != null && this.Script.Id > 0 && 
                 this.Script.Medications.Count > 0 && !this.Script.IsCancelled)
             {
                 var medications = this.Script.Medications.Where(o => o.IsCancelled).ToList();

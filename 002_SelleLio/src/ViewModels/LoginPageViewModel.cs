@@ -185,8 +185,8 @@ namespace SelleLio.ViewModels
             if (!await _authenticationService.HasSavedCredentials())
             {
                 // Without saved credentials, biometrics cannot complete a login, so the flag is
-                // reset from the setting and the normal form stays driven by it.
-                IsUseFingerprintEnabled = Settings.UseFingerprint;
+                // cleared and the normal form shows.
+                IsUseFingerprintEnabled = false;
                 return;
             }
 

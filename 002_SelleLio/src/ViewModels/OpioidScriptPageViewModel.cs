@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using Prism.Commands;
 using Prism.Events;
@@ -53,43 +54,71 @@ namespace SelleLio.ViewModels
 
         protected override async void FaxScript()
         {
-            IsBusy = true;
-
-            var faxAssociatedScripts = false;
-
-            if (((OpioidScriptModel)Model).IsAssociatedWithOtherScripts)
+            try
             {
-                // Only an answer exactly equal to the multi-pharmacy label sets the flag, so this
-                // comparison must match the option string.
-                var faxType = await _dialogService.DisplayActionSheetAsync("Fax Options:", "Cancel", null, new string[] { "Fax This Script Only", "Fax As A Multi-Pharmacy Script" });
-                faxAssociatedScripts = faxType == "Fax As A Multi-Pharmacy Script";
+                IsBusy = true;
+
+                var faxAssociatedScripts = false;
+
+                if (((OpioidScriptModel)Model).IsAssociatedWithOtherScripts)
+                {
+                    // Only an answer exactly equal to the multi-pharmacy label sets the flag, so this
+                    // comparison must match the option string.
+                    var faxType = await _dialogService.DisplayActionSheetAsync("Fax Options:", "Cancel", null, new string[] { "Fax This Script Only", "Fax As A Multi-Pharmacy Script" });
+                    faxAssociatedScripts = faxType == "Fax As A Multi-Pharmacy Script";
+                    // Cancel, or closing the sheet, faxes nothing.
+                    if (faxType == "Cancel" || faxType == null)
+                    {
+                        return;
+                    }
+                }
+
+                await DoFax(faxAssociatedScripts);
+                // Holds IsBusy a little longer so a quick second tap can't start another fax.
+                await Task.Delay(500);
             }
-
-            await DoFax(faxAssociatedScripts);
-            // Holds IsBusy a little longer so a quick second tap can't start another fax.
-            await Task.Delay(500);
-
-            IsBusy = false;
+            catch (Exception e)
+            {
+                await _dialogService.DisplayAlertAsync("Script fax error", e.Message, "OK");
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         protected override async void PrintScript()
         {
-            IsBusy = true;
-
-            var printAssociatedScripts = false;
-
-            if (((OpioidScriptModel)Model).IsAssociatedWithOtherScripts)
+            try
             {
-                // Same rule as fax: the comparison below must match the multi-pharmacy option text
-                // exactly.
-                var faxType = await _dialogService.DisplayActionSheetAsync("Print Options:", "Cancel", null, new string[] { "Remote Print This Script Only", "Remote Print As A Multi-Pharmacy Script" });
-                printAssociatedScripts = faxType == "Remote Print As A Multi-Pharmacy Script";
+                IsBusy = true;
+
+                var printAssociatedScripts = false;
+
+                if (((OpioidScriptModel)Model).IsAssociatedWithOtherScripts)
+                {
+                    // Same rule as fax: the comparison below must match the multi-pharmacy option text
+                    // exactly.
+                    var faxType = await _dialogService.DisplayActionSheetAsync("Print Options:", "Cancel", null, new string[] { "Remote Print This Script Only", "Remote Print As A Multi-Pharmacy Script" });
+                    printAssociatedScripts = faxType == "Remote Print As A Multi-Pharmacy Script";
+                    // Cancel, or closing the sheet, prints nothing.
+                    if (faxType == "Cancel" || faxType == null)
+                    {
+                        return;
+                    }
+                }
+
+                await DoPrint(printAssociatedScripts);
+                await Task.Delay(500);
             }
-
-            await DoPrint(printAssociatedScripts);
-            await Task.Delay(500);
-
-            IsBusy = false;
+            catch (Exception e)
+            {
+                await _dialogService.DisplayAlertAsync("Script remote print error", e.Message, "OK");
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         protected abstract Task DoPrint(bool printAssociatedScripts);

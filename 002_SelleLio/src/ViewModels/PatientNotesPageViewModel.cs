@@ -280,6 +280,13 @@ namespace SelleLio.ViewModels
                 _includeAll = false;
                 await DoLoadNotes();
             }
+            catch (Exception)
+            {
+                // As in LoadNotes, the list then holds just the error row.
+                Notes.Clear();
+
+                Notes.Add(ErrorLoadingNotes);
+            }
             finally
             {
                 IsRefreshing = false;

@@ -160,7 +160,7 @@ namespace SelleLio.ViewModels
 
         /// <summary>
         /// Pull-to-refresh goes back to the default scope by clearing _includeAll. It does not
-        /// update _isLoaded, and its exceptions are not caught here.
+        /// update _isLoaded, and an error shows the error row, as LoadScripts does.
         /// </summary>
         private async void Refresh()
         {
@@ -169,6 +169,11 @@ namespace SelleLio.ViewModels
                 IsRefreshing = true;
                 _includeAll = false;
                 await DoLoadScripts();
+            }
+            catch (Exception)
+            {
+                Scripts.Clear();
+                Scripts.Add(ErrorLoadingScripts);
             }
             finally
             {

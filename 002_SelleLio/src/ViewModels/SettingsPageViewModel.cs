@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
@@ -118,18 +119,25 @@ namespace SelleLio.ViewModels
 
         private async void LoadData()
         {
-            IsFingerprintAvailable = await CrossFingerprint.Current.IsAvailableAsync(true);
-
-            if (IsFingerprintAvailable)
+            try
             {
-                // The fingerprint switch is enabled only when saved credentials exist to unlock.
-                IsUseFingerprintEnabled = await _authenticationService.HasSavedCredentials();
-                UseFingerprint = Settings.UseFingerprint;
+                IsFingerprintAvailable = await CrossFingerprint.Current.IsAvailableAsync(true);
+
+                if (IsFingerprintAvailable)
+                {
+                    // The fingerprint switch is enabled only when saved credentials exist to unlock.
+                    IsUseFingerprintEnabled = await _authenticationService.HasSavedCredentials();
+                    UseFingerprint = Settings.UseFingerprint;
+                }
+
+                InactivityTime = Settings.InactivityTime;
+
+                _userModel = await _userService.GetLoggedInUser();
             }
-
-            InactivityTime = Settings.InactivityTime;
-
-            _userModel = await _userService.GetLoggedInUser();
+            catch (Exception e)
+            {
+                await _dialogService.DisplayAlertAsync("Settings error", e.Message, "OK");
+            }
         }
 
         protected async void Done()
@@ -159,8 +167,8 @@ namespace SelleLio.ViewModels
                 if (await _dialogService.DisplayAlertAsync("DrataLor", "Are you sure you want to sign out?", "Yes", "No"))
                 {
                     IsBusy = true;
-                    // Uses the user loaded in LoadData, so it needs that load to have finished
-                    // before sign-out.
+                    // Uses the user loaded in LoadData; before that load has finished, this fails
+                    // and the error is shown.
                     await _activityLogger.LogActivity(DrataLorObjectName.User, DrataLorObjectAction.LoggedOut, _userModel.Id, 0,  "");
                     if (await _authenticationService.LogOut() == false)
                     {
@@ -179,6 +187,10 @@ namespace SelleLio.ViewModels
                     IsBusy = false;
                 }
 
+            }
+            catch (Exception e)
+            {
+                await _dialogService.DisplayAlertAsync("Logout failure", e.Message, "OK");
             }
             finally
             {

@@ -91,6 +91,10 @@ namespace SelleLio.ViewModels
                 // Keeps IsBusy true for another 500 ms after the back navigation returns.
                 await System.Threading.Tasks.Task.Delay(500);
             }
+            catch (Exception e)
+            {
+                await _dialogService.DisplayAlertAsync("Script signing error", e.Message, "OK");
+            }
             finally
             {
                 IsBusy = false;

@@ -61,8 +61,15 @@ namespace SelleLio.ViewModels
 
         private async Task LoadData()
         {
-            // Needs Script.Patient to be set on the incoming model.
-            this.Details = await this._scriptService.GetMedicationDescriptionForScript(Script.Patient.Id, Script.Id);
+            try
+            {
+                // Needs Script.Patient to be set on the incoming model.
+                this.Details = await this._scriptService.GetMedicationDescriptionForScript(Script.Patient.Id, Script.Id);
+            }
+            catch (Exception e)
+            {
+                await _dialogService.DisplayAlertAsync("General script details error", e.Message, "OK");
+            }
         }
 
         protected override async void Autosign()

@@ -88,6 +88,7 @@ namespace SelleLio.ViewModels
             catch (Exception e)
             {
                 await _dialogService.DisplayAlertAsync("Methadone script fax error", e.Message, "OK");
+                throw;
             }
         }
 
@@ -110,6 +111,7 @@ namespace SelleLio.ViewModels
             catch (Exception e)
             {
                 await _dialogService.DisplayAlertAsync("Methadone script remote print error", e.Message, "OK");
+                throw;
             }
         }
     }

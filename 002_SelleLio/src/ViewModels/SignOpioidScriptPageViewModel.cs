@@ -41,9 +41,14 @@ namespace SelleLio.ViewModels
                         null,
                         "Remote Print This Script Only",
                         "Remote Print As A Multi-Pharmacy Script");
-                    // Any other answer, Cancel included, leaves the flag false. The compare must
-                    // match the button text above exactly.
+                    // Any other answer leaves the flag false. The compare must match the button
+                    // text above exactly.
                     printAssociatedScripts = option == "Remote Print As A Multi-Pharmacy Script";
+                    // Cancel, or closing the sheet, prints nothing.
+                    if (option == "Cancel" || option == null)
+                    {
+                        return;
+                    }
                 }
 
                 await DoPrint(printAssociatedScripts);
@@ -53,6 +58,10 @@ namespace SelleLio.ViewModels
                 base.PrintScript();
                 await Task.Delay(500);
             }
+            catch (Exception)
+            {
+                // DoPrint has shown the error; a failed print is not counted.
+            }
             finally
             {
                 IsBusy = false;
@@ -60,8 +69,7 @@ namespace SelleLio.ViewModels
         }
 
         /// <summary>
-        /// Implementations handle their own errors. This class has no catch and only manages
-        /// IsBusy.
+        /// Implementations show their own errors and then rethrow, so that a failure is not counted.
         /// </summary>
         protected abstract Task DoPrint(bool printAssociatedScripts);
 
@@ -80,9 +88,14 @@ namespace SelleLio.ViewModels
                         null,
                         "Fax This Script Only",
                         "Fax As A Multi-Pharmacy Script");
-                    // Any other answer, Cancel included, leaves the flag false. The label must
-                    // match the sheet button exactly.
+                    // Any other answer leaves the flag false. The label must match the sheet
+                    // button exactly.
                     faxAssociatedScripts = option == "Fax As A Multi-Pharmacy Script";
+                    // Cancel, or closing the sheet, faxes nothing.
+                    if (option == "Cancel" || option == null)
+                    {
+                        return;
+                    }
                 }
 
                 await DoFax(faxAssociatedScripts);
@@ -91,6 +104,10 @@ namespace SelleLio.ViewModels
                 // ScriptFaxedEvent.
                 base.FaxScript();
                 await Task.Delay(500);
+            }
+            catch (Exception)
+            {
+                // DoFax has shown the error; a failed fax is not counted.
             }
             finally
             {

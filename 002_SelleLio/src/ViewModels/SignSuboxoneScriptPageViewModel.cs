@@ -87,6 +87,7 @@ namespace SelleLio.ViewModels
             catch (Exception e)
             {
                 await _dialogService.DisplayAlertAsync("Suboxone script fax error", e.Message, "OK");
+                throw;
             }
         }
 
@@ -109,6 +110,7 @@ namespace SelleLio.ViewModels
             catch (Exception e)
             {
                 await _dialogService.DisplayAlertAsync("Suboxone script remote print error", e.Message, "OK");
+                throw;
             }
         }
     }

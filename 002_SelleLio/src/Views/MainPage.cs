@@ -214,7 +214,7 @@ namespace SelleLio.Views {
 
             var appointmentDatePicker = new DatePicker { Format = "MMM dd, yyyy" };
             appointmentDatePicker.SetBinding(DatePicker.DateProperty, "Date");
-            appointmentDatePicker.SetValue(iOSPicker.UpdateModeProperty, iOSUpdateMode.WhenFinished);
+            appointmentDatePicker.SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.DatePicker.UpdateModeProperty, iOSUpdateMode.WhenFinished);
             appointmentsHeader.Children.Add(appointmentDatePicker);
 
             var appointmentTypesPicker = new Picker();

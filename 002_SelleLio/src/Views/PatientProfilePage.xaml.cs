@@ -122,6 +122,10 @@ namespace SelleLio.Views
             // Fill goes first so the black border is drawn over the edge of the fill.
             canvas.DrawPath(path, solidFillPaint);
             canvas.DrawPath(path, strokeFillPaint);
+
+            path.Dispose();
+            solidFillPaint.Dispose();
+            strokeFillPaint.Dispose();
         }
 
         Xamarin.Forms.Color GetSampleScheduleColour(SampleScheduleColor? sampleScheduleColor)

@@ -25,8 +25,8 @@ namespace SelleLio.Views
                 ThisPage.SetDynamicResource(TabbedPage.SelectedTabColorProperty, "BackgroundColor");
                 ThisPage.SetDynamicResource(TabbedPage.UnselectedTabColorProperty, "DisabledButtonColor");
             } else {
-                ThisPage.SetDynamicResource(TabbedPage.SelectedTabColorProperty, "BlueColor");
-                ThisPage.SetDynamicResource(TabbedPage.UnselectedTabColorProperty, "BlueColor");
+                ThisPage.SetDynamicResource(TabbedPage.SelectedTabColorProperty, "BackgroundColor");
+                ThisPage.SetDynamicResource(TabbedPage.UnselectedTabColorProperty, "DisabledButtonColor");
             }
         }
 

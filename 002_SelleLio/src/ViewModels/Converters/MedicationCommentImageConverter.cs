@@ -20,7 +20,8 @@ namespace SelleLio.ViewModels.Converters
         {
             if(value == null)
             {
-                return null;
+                // A comment never set counts as empty, so the plus icon offers to add one.
+                value = string.Empty;
             }
             // Any value is turned into a string, so a non-string value is judged by its ToString
             // length.
