@@ -14,10 +14,9 @@ namespace SelleLio.Droid.DependencyServices
     {
         public void DismissKeyboard()
         {
-            var context = CrossCurrentActivity.Current.Activity;
-
-            InputMethodManager inputMethodManager = FromContext(context.ApplicationContext);
             var activity = CrossCurrentActivity.Current.Activity;
+
+            InputMethodManager inputMethodManager = FromContext(activity.ApplicationContext);
             // No focused view gives a null token, and the hide call then has no window to act on.
             var token = activity.CurrentFocus == null ? null : activity.CurrentFocus.WindowToken;
 

@@ -58,7 +58,7 @@ namespace SelleLio.Droid.DependencyServices
 
             // The authority must match the FileProvider declared in the manifest as the package
             // name plus ".fileprovider", or this throws.
-            Android.Net.Uri path2 = FileProvider.GetUriForFile(context.ApplicationContext, package + ".fileprovider", file);
+            Android.Net.Uri contentUri = FileProvider.GetUriForFile(context.ApplicationContext, package + ".fileprovider", file);
 
             Intent intent = new Intent(Intent.ActionView);
 
@@ -67,7 +67,7 @@ namespace SelleLio.Droid.DependencyServices
             var extension = MimeTypeMap.GetFileExtensionFromUrl(path);
             var mimeType = MimeTypeMap.Singleton.GetMimeTypeFromExtension(extension);
 
-            intent.SetDataAndType(path2, mimeType);
+            intent.SetDataAndType(contentUri, mimeType);
 
             intent.SetFlags(ActivityFlags.NoHistory);
             // AddFlags keeps NoHistory, so the intent carries both flags.

@@ -36,8 +36,7 @@ namespace SelleLio.Droid.DependencyServices
 			var path = GetPhotoPath(key);
 			try
 			{
-				byte[] data = File.ReadAllBytes(path);
-				return data;
+				return File.ReadAllBytes(path);
 			}
 			catch (System.Exception)
 			{

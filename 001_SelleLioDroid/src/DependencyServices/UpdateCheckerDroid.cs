@@ -27,7 +27,7 @@ namespace SelleLio.Droid.DependencyServices
                 // Stored so GoToStore can open the listing, which means it is empty until this has
                 // run.
                 packageName = context.PackageName;
-                string storeVersion = await GetStoreVersion(packageName);
+                string storeVersion = await GetStoreVersion();
                 string installedVersion = context.PackageManager.GetPackageInfo(packageName, 0).VersionName;
 
                 return IsStoreVersionNewerThanInstalledVersion(storeVersion, installedVersion);
@@ -38,7 +38,7 @@ namespace SelleLio.Droid.DependencyServices
             return false;
         }
 
-        private Task<string> GetStoreVersion(string packageName)
+        private Task<string> GetStoreVersion()
         {
             // Runs on a worker thread, so the blocking HTTP call does not stall the UI.
             return Task.Run(() =>
@@ -60,7 +60,7 @@ namespace SelleLio.Droid.DependencyServices
                         return "";
                     pos1 += searchQuery.Length;
 
-                    int pos2 = (html.IndexOf("</span></div>", pos1));
+                    int pos2 = html.IndexOf("</span></div>", pos1);
                     if (pos2 == -1)
                         return "";
 
@@ -72,8 +72,7 @@ namespace SelleLio.Droid.DependencyServices
                     if (fromPos == -1)
                         return "";
 
-                    string version = versionHtml.Substring(fromPos);
-                    return version;
+                    return versionHtml.Substring(fromPos);
                 }
                 catch(System.Exception)
                 {

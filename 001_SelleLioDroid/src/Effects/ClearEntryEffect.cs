@@ -64,10 +64,10 @@ namespace SelleLio.Droid.Effects
             if (view is EditText && e.Action == MotionEventActions.Up)
             {
                 var entry = (EditText)view;
-                var drawableWidth = entry.GetCompoundDrawables()[2];
-                if (drawableWidth == null)
+                var drawable = entry.GetCompoundDrawables()[2];
+                if (drawable == null)
                     return false;
-                else if (e.RawX >= (view.Right - entry.GetCompoundDrawables()[2].Bounds.Width()))
+                else if (e.RawX >= (view.Right - drawable.Bounds.Width()))
                 {
                     entry.Text = string.Empty;
                     return true;

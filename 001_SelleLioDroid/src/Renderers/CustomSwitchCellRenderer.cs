@@ -22,13 +22,12 @@ namespace SelleLio.Droid.Renderers
             View cell = base.GetCellCore(item, convertView, parent, context);
 
             var layout = (LinearLayout)cell;
-            var switchLayout = layout.GetChildAt(1);            
 
-            var customSwitchcell = (Custom.CustomSwitchCell)item;
-            var textLayout = (LinearLayout)switchLayout;
+            var customSwitchCell = (Custom.CustomSwitchCell)item;
+            var textLayout = (LinearLayout)layout.GetChildAt(1);
             var textView = (TextView)textLayout.GetChildAt(0);
             // Only the label colour changes; the switch keeps the base styling.
-            textView.SetTextColor(customSwitchcell.LabelColor.ToAndroid());
+            textView.SetTextColor(customSwitchCell.LabelColor.ToAndroid());
 
             return cell;
         }

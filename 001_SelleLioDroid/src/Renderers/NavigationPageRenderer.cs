@@ -45,12 +45,12 @@ namespace SelleLio.Droid.Renderers
                     toolbar.RemoveView(childView);
                 }
 
-                if (element != null && element is Views.CustomTitlePage)
+                if (element is Views.CustomTitlePage)
                 {
 
                     // The Forms TitleView gets its own native renderer here, so it can be hosted
                     // outside the normal page layout.
-                    var view = Platform.CreateRendererWithContext((View) (element as Views.CustomTitlePage).TitleView, _context).View;
+                    var view = Platform.CreateRendererWithContext((element as Views.CustomTitlePage).TitleView, _context).View;
 
                     var layout = new Android.Widget.RelativeLayout(toolbar.Context);
                     // Toolbar inset values are used as top and bottom padding so the title lines
@@ -63,8 +63,6 @@ namespace SelleLio.Droid.Renderers
                     // Depends on OnViewAdded having stored the toolbar already; otherwise this
                     // dereferences null.
                     toolbar.AddView(layout);
-
-                    return;
                 }
             }
         }
