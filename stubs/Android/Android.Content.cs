@@ -113,7 +113,7 @@ namespace Android.Content.PM
     public class PackageManager
     {
         /// <summary>
-        /// The package the manifest names (001_SelleLioDroid/Properties/AndroidManifest.xml).
+        /// The package the manifest names (SelleLio.Droid/Properties/AndroidManifest.xml).
         /// </summary>
         public static string InstalledPackageName { get; set; } = "com.example.SelleLio";
 
