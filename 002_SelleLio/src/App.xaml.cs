@@ -161,10 +161,10 @@ namespace SelleLio
             SetTheme();
             StartInactivityTimer();
 
-            if (Instance.Properties.TryGetValue(SleepDateTimePropertyName, out var _sleepDateTime)) {
+            if (Instance.Properties.TryGetValue(SleepDateTimePropertyName, out var sleepDateTime)) {
                 // Settings.InactivityTime is in minutes; the stored sleep time is compared against
                 // it so that time spent in the background counts toward the idle logout.
-                if ((DateTime.Now - (DateTime)_sleepDateTime).TotalMinutes > Settings.InactivityTime) await GoToBegining();
+                if ((DateTime.Now - (DateTime)sleepDateTime).TotalMinutes > Settings.InactivityTime) await GoToBegining();
             }
 		}
 
@@ -229,12 +229,12 @@ namespace SelleLio
 
         void SetTheme() {
             var currentTheme = Current.RequestedTheme;
-            var dictionary = Current.Resources.MergedDictionaries;
-            if (dictionary != null) {
+            var mergedDictionaries = Current.Resources.MergedDictionaries;
+            if (mergedDictionaries != null) {
                 // Cleared first so only one theme dictionary is merged at a time.
-                dictionary.Clear();
-                if (currentTheme == OSAppTheme.Dark) dictionary.Add(new DarkTheme());
-                else dictionary.Add(new LightTheme());
+                mergedDictionaries.Clear();
+                if (currentTheme == OSAppTheme.Dark) mergedDictionaries.Add(new DarkTheme());
+                else mergedDictionaries.Add(new LightTheme());
             }
         }
 
