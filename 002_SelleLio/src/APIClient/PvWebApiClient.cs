@@ -122,10 +122,10 @@ namespace SelleLio.APIClient
         {
             // Combining against BaseAddress resolves a leading slash from the host root; without
             // one, the path resolves relative to the base's last segment.
-            Uri relativeUri = new Uri(_httpClient.BaseAddress, path + queryParameters?.QueryString);
+            Uri requestUri = new Uri(_httpClient.BaseAddress, path + queryParameters?.QueryString);
             HttpRequestMessage request = new HttpRequestMessage
             {
-                RequestUri = relativeUri,
+                RequestUri = requestUri,
                 Method = method
             };
 
