@@ -6,7 +6,7 @@ namespace SelleLio.Extensions
     public static class EnumEx
     {
         /// <summary>
-        /// Get value from description
+        /// Gets the value whose member name equals description (not a [Description] attribute)
         /// </summary>
         public static T GetValueFromDescription<T>(string description)
         {
