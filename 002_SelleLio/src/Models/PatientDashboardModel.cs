@@ -45,9 +45,9 @@ namespace SelleLio.Models
                             case PrimaryTagType.Date:
                                 primaryTagSummary += tag.Name;
                                 // A date tag whose value does not parse shows its name only.
-                                if (DateTime.TryParse(tag.OtherValue, out var parsedTag))
+                                if (DateTime.TryParse(tag.OtherValue, out var tagDate))
                                 {
-                                    primaryTagSummary = primaryTagSummary + ": " + parsedTag.ToString("ddd MMM d, yyy");
+                                    primaryTagSummary = primaryTagSummary + ": " + tagDate.ToString("ddd MMM d, yyy");
                                 }
                                 break;
                         }
@@ -144,18 +144,18 @@ namespace SelleLio.Models
         {
             get 
             { 
-                string ti;
+                string text;
                 if (SamplePeriodWeeks > 1)
                 {
                     var nextSampleDateText = GetNextSampleDate();
-                    ti = $"Every {SamplePeriodWeeks} weeks starting on {(SampleFixedStartDate ?? DateTime.Today).ToString("MMM dd, yyyy")}. \nNext sample: {nextSampleDateText}";
+                    text = $"Every {SamplePeriodWeeks} weeks starting on {(SampleFixedStartDate ?? DateTime.Today).ToString("MMM dd, yyyy")}. \nNext sample: {nextSampleDateText}";
                 }
                 else
                 {
-                    ti = $"Every week.";
+                    text = $"Every week.";
                 }
 
-                return ti;
+                return text;
             }
         }
 
@@ -174,7 +174,7 @@ namespace SelleLio.Models
             var daysInWeek = new List<DateTime>();
 
             // Takes the first seven days from the fixed start and keeps those whose day number
-            // appears in UrineDays. The day numbers are the same 1 to 7 as above.
+            // appears in UrineDays. The day numbers run from 1 for Sunday to 7 for Saturday.
             for (var i = 0; i < 7; i++)
             {
                 if (urineDays.Contains(DayToUrineDayNumber(fixedStart.AddDays(i).DayOfWeek.ToString())))
@@ -188,16 +188,16 @@ namespace SelleLio.Models
                 // Past days are moved forward by the smallest whole number of periods that reaches
                 // today. For example, with a two-week period and a day 20 days back, the ceiling
                 // of 20/14 is 2, so the day moves 28 days ahead.
-                var tmpDate = day >= today ? day : day.AddDays(7 * period * Math.Ceiling((today - day).TotalDays / (7 * period)));
+                var dueDate = day >= today ? day : day.AddDays(7 * period * Math.Ceiling((today - day).TotalDays / (7 * period)));
 
                 // When today's sample has already been taken, the next due date is one period
                 // later.
-                if(lastSampleDate != null && tmpDate.Date == today.Date && lastSampleDate?.Date == tmpDate.Date)
+                if(lastSampleDate != null && dueDate.Date == today.Date && lastSampleDate?.Date == dueDate.Date)
                 { 
-                    tmpDate = tmpDate.AddDays(7 * period);
+                    dueDate = dueDate.AddDays(7 * period);
                 }
 
-                nextDate = tmpDate < nextDate ? tmpDate : nextDate;
+                nextDate = dueDate < nextDate ? dueDate : nextDate;
             }
 
             // When no urine day matches, the result stays at DateTime.MaxValue and that date is
@@ -272,29 +272,27 @@ namespace SelleLio.Models
                 var result = string.Empty;
                 if (Status == SampleTestStatus.Abnormal)
                 {
-                    foreach (var sample in Tests)
+                    foreach (var test in Tests)
                     {
-                        if(sample.Status == SampleTestStatus.Abnormal)
+                        if(test.Status == SampleTestStatus.Abnormal)
                         {
                             if(result == "")  
                             {              
                                 // The first code gets a leading space, which lines it up with the
                                 // non-abnormal form below.
-                                result = $" {sample.Code}";
+                                result = $" {test.Code}";
                             }
                             else
                             {
-                                result = $"{result}, {sample.Code}";
+                                result = $"{result}, {test.Code}";
                             }
                         }
                     }
-                    result = $"{result}  -  {Status.ToString().ToUpper()}";
-                    return result;
+                    return $"{result}  -  {Status.ToString().ToUpper()}";
                 }
                 else
                 {
-                    result = $" {Status.ToString().ToUpper()}";
-                    return result;
+                    return $" {Status.ToString().ToUpper()}";
                 }
             }
         }
