@@ -39,11 +39,11 @@ namespace SelleLio.Models
         /// </summary>
         public static IEnumerable<DateTime> AllDatesUntil(this DateTime date, DateTime endDate)
         {
-            for (var startDate = date.Date;
-                 startDate <= endDate.Date;
-                 startDate = startDate.AddDays(1))
+            for (var day = date.Date;
+                 day <= endDate.Date;
+                 day = day.AddDays(1))
             {
-                yield return startDate;
+                yield return day;
             }
         }
     }
