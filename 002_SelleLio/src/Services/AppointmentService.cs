@@ -36,8 +36,7 @@ namespace SelleLio.Services
 
         public async Task<AppointmentPrefillModel> GetAppointmentPrefillInfo(PatientModel patientModel)
         {
-            var result = await _apiClient.GetAsync<AppointmentPrefillModel>($"patients/{patientModel.Id}/appointments/prefill-info", MimeTypes.Json<AppointmentPrefillModel>());
-            return result;
+            return await _apiClient.GetAsync<AppointmentPrefillModel>($"patients/{patientModel.Id}/appointments/prefill-info", MimeTypes.Json<AppointmentPrefillModel>());
         }
 
         /// <summary>
@@ -46,12 +45,11 @@ namespace SelleLio.Services
         /// </summary>
         public async Task<AppointmentWarningInfo> GetAppointmentWarningInfo(PatientModel patientModel, AppointmentCreateModel model)
         {
-            var result = await _apiClient.PostAsync<AppointmentCreateModel, AppointmentWarningInfo>(
+            return await _apiClient.PostAsync<AppointmentCreateModel, AppointmentWarningInfo>(
                 $"/patients/{patientModel.Id}/appointments/warning-info",
                 MimeTypes.Json<AppointmentWarningInfo>(),
                 model,
                 MimeTypes.Json<AppointmentCreateModel>());
-            return result;
         }
 
         /// <summary>
@@ -60,12 +58,11 @@ namespace SelleLio.Services
         /// </summary>
         public async Task<AppointmentModel> CreateAppointment(PatientModel patientModel, AppointmentCreateModel model)
         {
-            var result = await _apiClient.PostAsync<AppointmentCreateModel, AppointmentModel>(
+            return await _apiClient.PostAsync<AppointmentCreateModel, AppointmentModel>(
                 $"/patients/{patientModel.Id}/appointments",
                 MimeTypes.Json<AppointmentModel>(),
                 model,
                 MimeTypes.Json<AppointmentCreateModel>());
-            return result;
         }
     }
 }
