@@ -11,7 +11,7 @@ namespace SelleLio.ViewModels.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value is Enum ? (object)System.Convert.ToInt32(value) : 0;
+            return value is Enum ? System.Convert.ToInt32(value) : 0;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
