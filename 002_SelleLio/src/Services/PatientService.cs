@@ -166,12 +166,12 @@ namespace SelleLio.Services
         /// Reads an embedded resource into a byte array. Returns null when no resource has that
         /// name.
         /// </summary>
-        private byte[] ImageDataFromResource(string r)
+        private byte[] ImageDataFromResource(string resourceName)
         {
             SR.Assembly assembly = typeof(PatientService).GetTypeInfo().Assembly;
 
             byte[] result = null;
-            using (System.IO.Stream resource = assembly.GetManifestResourceStream(r))
+            using (System.IO.Stream resource = assembly.GetManifestResourceStream(resourceName))
             {
                 if (resource != null)
                 {
