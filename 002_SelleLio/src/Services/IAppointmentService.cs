@@ -10,7 +10,7 @@ namespace SelleLio.Services
     {
         Task<AppointmentModel> CheckInAppointment(AppointmentModel model);
         Task<AppointmentModel> CheckOutAppointment(AppointmentModel model);
-        Task<AppointmentPrefillModel> GetAppointmentPrefillInfo(PatientModel model);
+        Task<AppointmentPrefillModel> GetAppointmentPrefillInfo(PatientModel patientModel);
         /// <summary>
         /// Call before CreateAppointment so warnings can be shown before the booking is saved.
         /// </summary>

@@ -76,7 +76,7 @@ namespace SelleLio.Services
         Task<List<AutoDetectedMedicationModel>> FindMedsInCommentBasedScript(int patientId,string commentBasedScript);
         
         Task<List<QuickMedModel>> GetQuickMeds();
-        Task<MedicationCommentModel> GetMedicationComment(int patientId, int medicationid);
+        Task<MedicationCommentModel> GetMedicationComment(int patientId, int medicationId);
         Task AddOrUpdateMedicationComment(MedicationCommentModel model);
 
         Task<string> GetMedicationDescriptionForScript(int patientId, int scriptId);
