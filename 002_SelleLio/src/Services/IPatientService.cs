@@ -12,7 +12,7 @@ namespace SelleLio.Services
         Task<PatientDashboardModel> GetPatientDashboard(PatientModel patientModel);
         Task<List<MissedOpioidDoseModel>> GetMissedOpioidDosesInLastWeek(int patientId);
         /// <summary>
-        /// Returns void, so callers cannot await it or see whether it failed.
+        /// The returned task carries any failure of the request.
         /// </summary>
         Task UpdatePatientActivation(int patientId, bool active);
     }    
