@@ -24,7 +24,7 @@ namespace SelleLio.Services
         }
 
         /// <summary>
-        /// Posts the script with no request MIME type. Only completion of the task is exposed, so
+        /// Posts the script as JSON with no Accept type. Only completion of the task is exposed, so
         /// the response body is not given to the caller.
         /// </summary>
         public Task CreateMethadoneScript(PatientModel patientModel, MethadoneScriptCreateModel scriptModel)
@@ -73,9 +73,9 @@ namespace SelleLio.Services
         }
 
         /// <summary>
-        /// Posts the draft script and receives the warnings for it before it is created. The
-        /// request and response MIME types name the opposite model types from the generic
-        /// arguments; they are passed on as they stand.
+        /// Posts the draft script and receives the warnings for it before it is created. PostAsync's
+        /// requestMimeType decodes the reply and its responseMimeType encodes the body, so the
+        /// types match the generic arguments.
         /// </summary>
         public Task<MethadoneScriptWarningInfo> GetMethadoneScriptWarningInfo(PatientModel patientModel, MethadoneScriptCreateModel scriptModel)
         {
@@ -159,7 +159,7 @@ namespace SelleLio.Services
         }
 
         /// <summary>
-        /// Auto-sign sends no request body, only the JSON request type. The patient comes from the
+        /// Auto-sign sends no request body, only a JSON Accept type. The patient comes from the
         /// nested Patient, which must be set.
         /// </summary>
         public Task AutosignMethadoneScript(UnsignedMethadoneScriptModel scriptModel)
@@ -366,7 +366,7 @@ namespace SelleLio.Services
 
         /// <summary>
         /// Posts the free-text script as a JSON string and gets back the medications the server
-        /// finds in it. The MIME types are swapped relative to the generic arguments here too.
+        /// finds in it. As with the warning calls, requestMimeType decodes the reply.
         /// </summary>
         public Task<List<AutoDetectedMedicationModel>> FindMedsInCommentBasedScript(int patientId, string commentBasedScript)
         {
