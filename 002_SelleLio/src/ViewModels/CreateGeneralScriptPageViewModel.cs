@@ -141,10 +141,9 @@ namespace SelleLio.ViewModels
         }
 
         /// <summary>
-        /// Declared with "new", so it hides the base DoPrefill instead of overriding it; only calls
-        /// through this type reach it. Each [0] fallback throws when its list is empty.
+        /// Each [0] fallback throws when its list is empty.
         /// </summary>
-        protected new async Task DoPrefill(ScriptPrefillModel prefillModel)
+        protected async Task DoPrefill(ScriptPrefillModel prefillModel)
         {
             Providers.AddRange(prefillModel.Providers);
             Clinics.AddRange(prefillModel.Clinics);
