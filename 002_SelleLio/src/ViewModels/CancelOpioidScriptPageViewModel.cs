@@ -346,7 +346,7 @@ namespace SelleLio.ViewModels
         /// </summary>
         protected virtual CancelScriptModel CreateCancelScriptModel()
         {
-            var result = new CancelScriptModel
+            return new CancelScriptModel
             {
                 CancelTypeId = SelectedCancelType.Id,
                 CancelDate = CancelDate,
@@ -354,8 +354,6 @@ namespace SelleLio.ViewModels
                 CarryCancelType = !IsCarryDoseVisible ? null : (DoseCancelTypeEnum?)CarryCancelType.Type,
                 InStockCancelType = !IsInStockDoseVisible ? null : (DoseCancelTypeEnum?)InStockCancelType.Type
             };
-
-            return result;
         }
 
         /// <summary>

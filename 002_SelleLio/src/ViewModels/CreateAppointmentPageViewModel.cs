@@ -401,8 +401,7 @@ namespace SelleLio.ViewModels
 
         private async Task<AppointmentWarningInfo> GetAppointmentWarningInfo(AppointmentCreateModel model)
         {
-            AppointmentWarningInfo infoModel = await _appointmentService.GetAppointmentWarningInfo(Patient, model);
-            return infoModel;
+            return await _appointmentService.GetAppointmentWarningInfo(Patient, model);
         }
 
         /// <summary>

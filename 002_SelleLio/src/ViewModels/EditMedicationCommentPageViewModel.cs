@@ -80,15 +80,13 @@ namespace SelleLio.ViewModels
 
         private void CreateMedicationComment()
         {
-            var comment = new MedicationCommentModel()
+            CurrentMedicationComment = new MedicationCommentModel()
             {
                 MedicationID = this.CurrentMedModel.Id,
                 PatientID = this.CurrentScriptModel.PatientId,
                 MedicationName = this.CurrentMedModel.Name,
                 Comments = ""
             };
-
-            CurrentMedicationComment = comment;
         }
 
         private async void Save()
