@@ -275,17 +275,17 @@ namespace SelleLio.ViewModels
             if (this.User?.Permissions.CanCancelGeneralScripts == true && this.Script != null && this.Script.Id > 0 && 
                 this.Script.Medications.Count > 0 && !this.Script.IsCancelled)
             {
-                var medications = this.Script.Medications.Where(o => o.IsCancelled).ToList();
+                var cancelledMedications = this.Script.Medications.Where(o => o.IsCancelled).ToList();
 
                 //check if cancelled medications is less than total medications
-                if (medications.Count < this.Script.Medications.Count)
+                if (cancelledMedications.Count < this.Script.Medications.Count)
                 {
                     // A medication counts when its end date is today or later, compared by date
                     // only, e.g. ending today gives 0 days and passes.
-                    var medicationsInFutureCancelled = this.Script.Medications.Where(o => (o.EndDate.Date - System.DateTime.Now.Date).Days >= 0).ToList();
+                    var unendedMedications = this.Script.Medications.Where(o => (o.EndDate.Date - System.DateTime.Now.Date).Days >= 0).ToList();
 
                     //check if there is at least 1 medication that has not yet ended
-                    if (medicationsInFutureCancelled.Count > 0)
+                    if (unendedMedications.Count > 0)
                     {
                         return true;
                     }
