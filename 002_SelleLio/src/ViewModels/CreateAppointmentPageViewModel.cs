@@ -220,9 +220,9 @@ namespace SelleLio.ViewModels
             AppointmentReasons.AddRange(prefillModel.AppointmentReasons);
             AppointmentResources.AddRange(prefillModel.AppointmentResources);
 
-            // Providers[0] throws if the prefill has no providers, so the "provider != null" check
-            // below only guards a missing match, never an empty list. SingleOrDefault also throws
-            // if two providers share the id.
+            // Providers[0] throws if the prefill has no providers, and a missing match falls back
+            // to it, so the "provider != null" check below is false only if that entry is null.
+            // SingleOrDefault also throws if two providers share the id.
             AppointmentProviderModel provider =
                 Providers.SingleOrDefault(p => p.Id == prefillModel.ProviderId)
                 ?? Providers[0];

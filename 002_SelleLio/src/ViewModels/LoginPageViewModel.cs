@@ -416,7 +416,7 @@ namespace SelleLio.ViewModels
         {
             LoginCommand.RaiseCanExecuteChanged();
             // Every change to a bound credential or code property counts as a modification, and
-            // the flag is never reset in the code shown.
+            // the flag is never reset.
             _credentialsModified = true;
         }
 
