@@ -99,10 +99,10 @@ namespace SelleLio.ViewModels
                 {
                     // Same rule as fax: the comparison below must match the multi-pharmacy option text
                     // exactly.
-                    var faxType = await _dialogService.DisplayActionSheetAsync("Print Options:", "Cancel", null, new string[] { "Remote Print This Script Only", "Remote Print As A Multi-Pharmacy Script" });
-                    printAssociatedScripts = faxType == "Remote Print As A Multi-Pharmacy Script";
+                    var printType = await _dialogService.DisplayActionSheetAsync("Print Options:", "Cancel", null, new string[] { "Remote Print This Script Only", "Remote Print As A Multi-Pharmacy Script" });
+                    printAssociatedScripts = printType == "Remote Print As A Multi-Pharmacy Script";
                     // Cancel, or closing the sheet, prints nothing.
-                    if (faxType == "Cancel" || faxType == null)
+                    if (printType == "Cancel" || printType == null)
                     {
                         return;
                     }
