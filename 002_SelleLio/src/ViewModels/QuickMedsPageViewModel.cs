@@ -59,7 +59,7 @@ namespace SelleLio.ViewModels
         /// </summary>
         private async Task LoadQuickMeds()
         {
-            List<QuickMedModel> invoicedComments = (await _scriptService.GetQuickMeds())
+            List<QuickMedModel> commentBasedQuickMeds = (await _scriptService.GetQuickMeds())
                 .Where(o => o.QuickMedType == QuickMedType.CommentBased)
                 .OrderBy(o => o.Comments)
                 .ToList();
@@ -67,9 +67,9 @@ namespace SelleLio.ViewModels
             // Clears and refills the existing collection, so the bound list keeps the same
             // instance.
             QuickMeds.Clear();
-            if (invoicedComments.Any())
+            if (commentBasedQuickMeds.Any())
             {
-                QuickMeds.AddRange(invoicedComments);
+                QuickMeds.AddRange(commentBasedQuickMeds);
             }
             else
             {
