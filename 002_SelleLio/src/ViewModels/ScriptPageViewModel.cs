@@ -109,15 +109,12 @@ namespace SelleLio.ViewModels
         {
             try
             {
-                byte[] bytes;
                 try
                 {
                     IsBusy = true;
-                    bytes = await DoLoadSignature(scriptModel);
-                    // The bytes are captured in a local so the stream factory can create a fresh
-                    // MemoryStream each time the image is read.
-                    byte[] signatureBytes = bytes;
-                    Signature = ImageSource.FromStream(() => new MemoryStream(signatureBytes));
+                    byte[] bytes = await DoLoadSignature(scriptModel);
+                    // The stream factory creates a fresh MemoryStream each time the image is read.
+                    Signature = ImageSource.FromStream(() => new MemoryStream(bytes));
                 }
                 catch (Exception ex)
                 {
