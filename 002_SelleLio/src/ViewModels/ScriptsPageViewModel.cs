@@ -192,8 +192,8 @@ namespace SelleLio.ViewModels
         }
 
         /// <summary>
-        /// Sets busy before LoadScripts, whose finally clears it. It is then set busy again only
-        /// after the half-second delay ends, which blocks repeated taps.
+        /// Sets busy before LoadScripts, whose finally already clears it, so the half-second delay
+        /// that follows does not keep the commands disabled.
         /// </summary>
         private async void LoadAll()
         {
