@@ -127,13 +127,13 @@ namespace SelleLio.ViewModels
         {
             IsBusy = true;
 
-            var n = new NavigationParameters { { ModelParamName, Model } };
+            var navigationParams = new NavigationParameters { { ModelParamName, Model } };
             // Hidden as soon as manual signing starts.
             IsAutosignVisible = false;
 
             // SignAndSave gets this same Model. Its return, with no model parameter, lands in the
             // else branch of OnNavigatedTo.
-            await _navigationService.NavigateAsync("Navigation/SignAndSave", n, true, true);
+            await _navigationService.NavigateAsync("Navigation/SignAndSave", navigationParams, true, true);
             await Task.Delay(500);
 
             IsBusy = false;

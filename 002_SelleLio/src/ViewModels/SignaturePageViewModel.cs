@@ -58,9 +58,9 @@ namespace SelleLio.ViewModels
         {
             Signature = await SignatureFromStream();
 
-            var n = new NavigationParameters { { "signature", Signature } };
+            var navigationParams = new NavigationParameters { { "signature", Signature } };
 
-            await _navigationService.GoBackAsync(n, true, true);
+            await _navigationService.GoBackAsync(navigationParams, true, true);
         }
     }
 }

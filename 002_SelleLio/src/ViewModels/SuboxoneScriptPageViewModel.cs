@@ -54,12 +54,12 @@ namespace SelleLio.ViewModels
 
             // No service call is made here. The previous page receives ShouldCancel together with
             // the Script.
-            var n = new NavigationParameters {
+            var navigationParams = new NavigationParameters {
                 { "ShouldCancel", true },
                 { "ScriptModel", Script }
             };
 
-            await _navigationService.GoBackAsync(n, true, true);
+            await _navigationService.GoBackAsync(navigationParams, true, true);
             await Task.Delay(500);
 
             IsBusy = false;
