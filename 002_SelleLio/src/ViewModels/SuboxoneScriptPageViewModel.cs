@@ -43,9 +43,9 @@ namespace SelleLio.ViewModels
 
         protected override async Task<byte[]> DoLoadSignature(ScriptModel scriptModel)
         {
-            // Casting through object always compiles, but it throws InvalidCastException at
-            // runtime unless the instance is an OpioidScriptModel.
-            return await _scriptService.GetSuboxoneScriptSignature(Patient, (OpioidScriptModel)(object)scriptModel);
+            // The cast throws InvalidCastException at runtime unless the instance is an
+            // OpioidScriptModel.
+            return await _scriptService.GetSuboxoneScriptSignature(Patient, (OpioidScriptModel)scriptModel);
         }
 
         protected override async void CancelScript()
