@@ -20,10 +20,10 @@ public ViewModels.PatientNotesPageViewModel ViewModel
 
         void OnNoteTapped(object sender, ItemTappedEventArgs args)
         {
-            var nVar = args.Item as NoteModel;          
+            var note = args.Item as NoteModel;          
             // CanExecute is checked first so the command's own guard applies; clearing the
             // selection afterwards lets the same note be tapped again.
-            if (ViewModel.ShowNoteCommand.CanExecute(nVar)) ViewModel.ShowNoteCommand.Execute(nVar);
+            if (ViewModel.ShowNoteCommand.CanExecute(note)) ViewModel.ShowNoteCommand.Execute(note);
             ((ListView)sender).SelectedItem = null;
         }
 
