@@ -398,9 +398,9 @@ namespace SelleLio.Views
             {
                 Label patientLabel = new Label
                 {
-                    Font = (Font)new FontTypeConverter().ConvertFromInvariantString("Bold"),
+                    Font = Font.SystemFontOfSize(NamedSize.Medium, FontAttributes.Bold),
                     HorizontalOptions = LayoutOptions.StartAndExpand,
-                    VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                    VerticalTextAlignment = TextAlignment.Center
                 };
                 // Bindings are string paths resolved against each row's BindingContext, so a
                 // misspelled path shows an empty label instead of failing.
@@ -409,14 +409,14 @@ namespace SelleLio.Views
                 Label detailsLabel = new Label
                 {
                     HorizontalOptions = LayoutOptions.StartAndExpand,
-                    VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                    VerticalTextAlignment = TextAlignment.Center
                 };
                 detailsLabel.SetBinding(Label.TextProperty, "Details");
 
                 Label overviewLabel = new Label
                 {
                     HorizontalOptions = LayoutOptions.StartAndExpand,
-                    VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                    VerticalTextAlignment = TextAlignment.Center
                 };
                 overviewLabel.SetBinding(Label.TextProperty, "Overview");
 
