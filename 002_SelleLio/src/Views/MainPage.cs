@@ -230,9 +230,9 @@ namespace SelleLio.Views {
             var appointmentIosTemplate = new DataTemplate();
             var appointmentAndroidTemplate = new DataTemplate();
             var appointmentTemplates = new OnPlatform<DataTemplate>();
-            ((IDataTemplate)appointmentIosTemplate).LoadTemplate = CreateEntryCell;
+            ((IDataTemplate)appointmentIosTemplate).LoadTemplate = CreateAppointmentCell;
             appointmentTemplates.iOS = appointmentIosTemplate;
-            ((IDataTemplate)appointmentAndroidTemplate).LoadTemplate = CreateEntryCell;
+            ((IDataTemplate)appointmentAndroidTemplate).LoadTemplate = CreateAppointmentCell;
             appointmentTemplates.Android = appointmentAndroidTemplate;
             appointmentsListView.ItemTemplate = appointmentTemplates;
             mainStack.Children.Add(appointmentsListView);
@@ -276,7 +276,7 @@ namespace SelleLio.Views {
             scriptsList.VerticalOptions = LayoutOptions.FillAndExpand;
             scriptsList.HorizontalOptions = LayoutOptions.FillAndExpand;
             var scriptTemplate = new DataTemplate();
-            ((IDataTemplate)scriptTemplate).LoadTemplate = new PatientCellTemplate { root = this }.LoadDataTemplate;
+            ((IDataTemplate)scriptTemplate).LoadTemplate = new UnsignedScriptCellTemplate { root = this }.LoadDataTemplate;
             scriptsList.ItemTemplate = scriptTemplate;
             unsignedScriptsListView.Children.Add(scriptsList);
             mainStack.Children.Add(unsignedScriptsListView);

@@ -88,11 +88,11 @@ namespace SelleLio.Views
 		/// </summary>
 		public void OnPatientTapped(object sender, ItemTappedEventArgs args)
 		{
-			var p = args.Item as PatientModel;
+			var patient = args.Item as PatientModel;
 
-			if (ViewModel.ShowPatientCommand.CanExecute(p))
+			if (ViewModel.ShowPatientCommand.CanExecute(patient))
 			{
-				ViewModel.ShowPatientCommand.Execute(p);
+				ViewModel.ShowPatientCommand.Execute(patient);
 			}
 
 			(sender as ListView).SelectedItem = null;
@@ -264,7 +264,7 @@ namespace SelleLio.Views
 		/// Builds one list row; the bindings resolve against whatever entry the list assigns as the
 		/// cell's context.
 		/// </summary>
-		private ViewCell CreateEntryCell()
+		private ViewCell CreateAppointmentCell()
 		{
 			var backgroundConverter = (IValueConverter)GetStaticResource("BackgroundColor");
 			var colorConverter = (IValueConverter)GetStaticResource("Color");
@@ -380,17 +380,17 @@ namespace SelleLio.Views
 		}
 
         /// <summary>
-        /// Builds the row view for the patient list; each call to LoadDataTemplate returns a new
+        /// Builds the row view for the unsigned scripts list; each call to LoadDataTemplate returns a new
         /// ViewCell, so no views are shared between rows.
         /// </summary>
-        private sealed class PatientCellTemplate
+        private sealed class UnsignedScriptCellTemplate
         {
             /// <summary>
             /// May stay null, in which case FindStyle looks only in the application resources.
             /// </summary>
             internal MainPage root;
 
-            public PatientCellTemplate()
+            public UnsignedScriptCellTemplate()
             {
             }
 
