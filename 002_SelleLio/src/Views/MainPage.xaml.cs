@@ -134,7 +134,7 @@ namespace SelleLio.Views
 
 			if (ViewModel != null)
 			{
-				// The handler keeps only the shown segment at position 1, the appointments
+				// The handler touches only the shown control's segment at position 1, the appointments
 				// segment, and removes it only when the user lacks the right to view appointments.
 				// It always returns true.
 				ViewModel.ApplyPermissions = () =>
