@@ -18,8 +18,7 @@ namespace SelleLio.Views
         /// </summary>
         public CreateSuboxoneScriptPage()
         {
-            // Loads the XAML layout and builds the named controls; any access to those controls
-            // before this call finds them unset.
+            // Builds the layout in code (below); the page has no controls before this call.
             this.InitializeComponent();
         }
 
