@@ -47,7 +47,7 @@ namespace SelleLio.Views
 
             // These delegates let the view model read the pad without holding a reference to the
             // view.
-            viewModel.SignatureFromStream = new Func<Task<byte[]>>(async () =>
+            viewModel.SignatureFromStream = async () =>
             {
                 // An empty pad yields null rather than a blank white image, so callers must treat
                 // null as "no signature".
@@ -62,9 +62,9 @@ namespace SelleLio.Views
                 {
                     return await ImageConverter.ReadFully(stream);
                 }
-            });
+            };
 
-            viewModel.HasSignature = new Func<bool>(() => signatureView.Points.Count() > 0);
+            viewModel.HasSignature = () => signatureView.Points.Count() > 0;
         }
     }
 }
