@@ -99,7 +99,7 @@ namespace SelleLio.Views
 
             // Draw a rounded rectangle around the image
             float strokeWidth = 1;
-            SKPaint strokeFillPaint = new SKPaint
+            SKPaint borderPaint = new SKPaint
             {
                 Style = SKPaintStyle.Stroke,
                 Color = SKColors.Black,
@@ -121,11 +121,11 @@ namespace SelleLio.Views
 
             // Fill goes first so the black border is drawn over the edge of the fill.
             canvas.DrawPath(path, solidFillPaint);
-            canvas.DrawPath(path, strokeFillPaint);
+            canvas.DrawPath(path, borderPaint);
 
             path.Dispose();
             solidFillPaint.Dispose();
-            strokeFillPaint.Dispose();
+            borderPaint.Dispose();
         }
 
         Xamarin.Forms.Color GetSampleScheduleColour(SampleScheduleColor? sampleScheduleColor)
