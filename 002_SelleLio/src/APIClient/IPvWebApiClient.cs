@@ -17,8 +17,8 @@ namespace SelleLio.APIClient
         /// <summary>
         /// This overload sends no request body.
         /// </summary>
-        Task<R> PostAsync<R>(string url, IMimeType<R> requestMimeType, QueryParameters queryParameters = null);
-        Task<R> PostAsync<C, R>(string url, IMimeType<R> requestMimeType, C requestModel = default, IMimeType<C> responseMimeType = null, QueryParameters queryParameters = null);
+        Task<R> PostAsync<R>(string url, IMimeType<R> accept, QueryParameters queryParameters = null);
+        Task<R> PostAsync<C, R>(string url, IMimeType<R> accept, C content = default, IMimeType<C> contentType = null, QueryParameters queryParameters = null);
         Task<R> DeleteAsync<R>(string path, IMimeType<R> accept, QueryParameters queryParameters = null);
     }
 }

@@ -79,14 +79,14 @@ namespace SelleLio.APIClient
             return SendAsync(HttpMethod.Put, path, accept, content, contentType, queryParameters);
         }
 
-        public Task<R> PostAsync<R>(string url, IMimeType<R> requestMimeType, QueryParameters queryParameters = null)
+        public Task<R> PostAsync<R>(string url, IMimeType<R> accept, QueryParameters queryParameters = null)
         {
-            return SendAsync<VoidType, R>(HttpMethod.Post, url, requestMimeType, default(VoidType), MimeTypes.None(), queryParameters);
+            return SendAsync<VoidType, R>(HttpMethod.Post, url, accept, default(VoidType), MimeTypes.None(), queryParameters);
         }
 
-        public Task<R> PostAsync<C, R>(string url, IMimeType<R> requestMimeType, C requestModel = default(C), IMimeType<C> responseMimeType = null, QueryParameters queryParameters = null)
+        public Task<R> PostAsync<C, R>(string url, IMimeType<R> accept, C content = default(C), IMimeType<C> contentType = null, QueryParameters queryParameters = null)
         {
-            return SendAsync(HttpMethod.Post, url, requestMimeType, requestModel, responseMimeType, queryParameters);
+            return SendAsync(HttpMethod.Post, url, accept, content, contentType, queryParameters);
         }
 
         public Task<R> DeleteAsync<R>(string path, IMimeType<R> accept, QueryParameters queryParameters = null)

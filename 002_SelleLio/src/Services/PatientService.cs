@@ -193,9 +193,9 @@ namespace SelleLio.Services
         {
             return _apiClient.PostAsync<VoidType, VoidType>(
                 url: string.Format("/patients/{0}/activate-deactivate", patientId),
-                requestMimeType: MimeTypes.None(),
-                requestModel: default(VoidType),
-                responseMimeType: MimeTypes.None(),
+                accept: MimeTypes.None(),
+                content: default(VoidType),
+                contentType: MimeTypes.None(),
                 queryParameters: new QueryParameters().Add("active", active));
         }
     }

@@ -31,18 +31,18 @@ namespace SelleLio.Services
         {
             return _apiClient.PostAsync(
                 url: string.Format("/patients/{0}/scripts/methadone", patientModel.Id),
-                requestMimeType: MimeTypes.None(),
-                requestModel: scriptModel,
-                responseMimeType: MimeTypes.Json<MethadoneScriptCreateModel>());
+                accept: MimeTypes.None(),
+                content: scriptModel,
+                contentType: MimeTypes.Json<MethadoneScriptCreateModel>());
         }
 
         public Task CreateSuboxoneScript(PatientModel patientModel, SuboxoneScriptCreateModel scriptModel)
         {
             return _apiClient.PostAsync(
                 url: string.Format("/patients/{0}/scripts/suboxone", patientModel.Id),
-                requestMimeType: MimeTypes.None(),
-                requestModel: scriptModel,
-                responseMimeType: MimeTypes.Json<SuboxoneScriptCreateModel>());
+                accept: MimeTypes.None(),
+                content: scriptModel,
+                contentType: MimeTypes.Json<SuboxoneScriptCreateModel>());
         }
 
         /// <summary>
@@ -53,9 +53,9 @@ namespace SelleLio.Services
         {
             return _apiClient.PostAsync(
                 url: string.Format("/patients/{0}/scripts/general", scriptModel.PatientId),
-                requestMimeType: MimeTypes.None(),
-                requestModel: scriptModel,
-                responseMimeType: MimeTypes.Json<GeneralScriptCreateModel>());
+                accept: MimeTypes.None(),
+                content: scriptModel,
+                contentType: MimeTypes.Json<GeneralScriptCreateModel>());
         }
 
         public Task<MethadoneScriptPrefillModel> GetMethadoneScriptPrefillInfo(PatientModel patientModel)
@@ -73,17 +73,15 @@ namespace SelleLio.Services
         }
 
         /// <summary>
-        /// Posts the draft script and receives the warnings for it before it is created. PostAsync's
-        /// requestMimeType decodes the reply and its responseMimeType encodes the body, so the
-        /// types match the generic arguments.
+        /// Posts the draft script and receives the warnings for it before it is created.
         /// </summary>
         public Task<MethadoneScriptWarningInfo> GetMethadoneScriptWarningInfo(PatientModel patientModel, MethadoneScriptCreateModel scriptModel)
         {
             return _apiClient.PostAsync<MethadoneScriptCreateModel, MethadoneScriptWarningInfo>(
                 url: string.Format("/patients/{0}/scripts/methadone/warning-info", patientModel.Id),
-                requestMimeType: MimeTypes.Json<MethadoneScriptWarningInfo>(),
-                requestModel: scriptModel,
-                responseMimeType: MimeTypes.Json<MethadoneScriptCreateModel>());
+                accept: MimeTypes.Json<MethadoneScriptWarningInfo>(),
+                content: scriptModel,
+                contentType: MimeTypes.Json<MethadoneScriptCreateModel>());
         }
 
         /// <summary>
@@ -139,9 +137,9 @@ namespace SelleLio.Services
         {
             return _apiClient.PostAsync<SuboxoneScriptCreateModel, SuboxoneScriptWarningInfo>(
                 url: string.Format("/patients/{0}/scripts/suboxone/warning-info", patientModel.Id),
-                requestMimeType: MimeTypes.Json<SuboxoneScriptWarningInfo>(),
-                requestModel: scriptModel,
-                responseMimeType: MimeTypes.Json<SuboxoneScriptCreateModel>());
+                accept: MimeTypes.Json<SuboxoneScriptWarningInfo>(),
+                content: scriptModel,
+                contentType: MimeTypes.Json<SuboxoneScriptCreateModel>());
         }
 
         public Task<CancelMethadoneScriptPrefillModel> GetCancelMethadoneScriptInfo(PatientModel patientModel, MethadoneScriptModel scriptModel)
@@ -168,7 +166,7 @@ namespace SelleLio.Services
                 url: string.Format("/patients/{0}/scripts/methadone/{1}/auto-sign",
                     scriptModel.Patient.Id,
                     scriptModel.Id),
-                requestMimeType: MimeTypes.Json());
+                accept: MimeTypes.Json());
         }
 
         public Task AutosignSuboxoneScript(UnsignedSuboxoneScriptModel scriptModel)
@@ -177,7 +175,7 @@ namespace SelleLio.Services
                 url: string.Format("/patients/{0}/scripts/suboxone/{1}/auto-sign",
                     scriptModel.Patient.Id,
                     scriptModel.Id),
-                requestMimeType: MimeTypes.Json());
+                accept: MimeTypes.Json());
         }
 
         public Task AutosignGeneralScript(UnsignedGeneralScriptModel scriptModel)
@@ -186,7 +184,7 @@ namespace SelleLio.Services
                 url: string.Format("/patients/{0}/scripts/general/{1}/auto-sign",
                     scriptModel.Patient.Id,
                     scriptModel.Id),
-                requestMimeType: MimeTypes.Json());
+                accept: MimeTypes.Json());
         }
 
         public Task AutosignCannabinoidScript(UnsignedCannabinoidScriptModel scriptModel)
@@ -195,7 +193,7 @@ namespace SelleLio.Services
                 url: string.Format("/patients/{0}/scripts/cannabinoid/{1}/auto-sign",
                     scriptModel.Patient.Id,
                     scriptModel.Id),
-                requestMimeType: MimeTypes.Json());
+                accept: MimeTypes.Json());
         }
 
         /// <summary>
@@ -208,12 +206,12 @@ namespace SelleLio.Services
                 url: string.Format("/patients/{0}/scripts/methadone/{1}/sign",
                     scriptModel.Patient.Id,
                     scriptModel.Id),
-                requestMimeType: MimeTypes.Json(),
-                requestModel: new
+                accept: MimeTypes.Json(),
+                content: new
                 {
                     signature,
                 },
-                responseMimeType: MimeTypes.Json<object>());
+                contentType: MimeTypes.Json<object>());
         }
 
         public Task SignSuboxoneScript(UnsignedScriptModel scriptModel, byte[] signature)
@@ -222,12 +220,12 @@ namespace SelleLio.Services
                 url: string.Format("/patients/{0}/scripts/suboxone/{1}/sign",
                     scriptModel.Patient.Id,
                     scriptModel.Id),
-                requestMimeType: MimeTypes.Json(),
-                requestModel: new
+                accept: MimeTypes.Json(),
+                content: new
                 {
                     signature,
                 },
-                responseMimeType: MimeTypes.Json<object>());
+                contentType: MimeTypes.Json<object>());
         }
 
         public Task SignGeneralScript(UnsignedScriptModel scriptModel, byte[] signature)
@@ -236,12 +234,12 @@ namespace SelleLio.Services
                 url: string.Format("/patients/{0}/scripts/general/{1}/sign",
                     scriptModel.Patient.Id,
                     scriptModel.Id),
-                requestMimeType: MimeTypes.Json(),
-                requestModel: new
+                accept: MimeTypes.Json(),
+                content: new
                 {
                     signature,
                 },
-                responseMimeType: MimeTypes.Json<object>());
+                contentType: MimeTypes.Json<object>());
         }
 
         public Task SignCannabinoidScript(UnsignedScriptModel scriptModel, byte[] signature)
@@ -250,12 +248,12 @@ namespace SelleLio.Services
                 url: string.Format("/patients/{0}/scripts/cannabinoid/{1}/sign",
                     scriptModel.Patient.Id,
                     scriptModel.Id),
-                requestMimeType: MimeTypes.Json(),
-                requestModel: new
+                accept: MimeTypes.Json(),
+                content: new
                 {
                     signature,
                 },
-                responseMimeType: MimeTypes.Json<object>());
+                contentType: MimeTypes.Json<object>());
         }
 
         /// <summary>
@@ -266,7 +264,7 @@ namespace SelleLio.Services
         {
             return _apiClient.PostAsync(
                 url: string.Format("/patients/{0}/scripts/suboxone/{1}/fax", patientId, scriptId),
-                requestMimeType: MimeTypes.Json(),
+                accept: MimeTypes.Json(),
                 queryParameters: new QueryParameters().Add("includeAllInSeries", faxAssociatedScripts));
         }
 
@@ -274,21 +272,21 @@ namespace SelleLio.Services
         {
             return _apiClient.PostAsync(
                 url: string.Format("/patients/{0}/scripts/general/{1}/fax", patientId, scriptId),
-                requestMimeType: MimeTypes.Json());
+                accept: MimeTypes.Json());
         }
 
         public Task FaxCannabinoidScript(int patientId, int scriptId)
         {
             return _apiClient.PostAsync(
                 url: string.Format("/patients/{0}/scripts/cannabinoid/{1}/fax", patientId, scriptId),
-                requestMimeType: MimeTypes.Json());
+                accept: MimeTypes.Json());
         }
 
         public Task FaxMethadoneScript(int patientId, int scriptId, bool faxAssociatedScripts)
         {
             return _apiClient.PostAsync(
                 url: string.Format("/patients/{0}/scripts/methadone/{1}/fax", patientId, scriptId),
-                requestMimeType: MimeTypes.Json(),
+                accept: MimeTypes.Json(),
                 queryParameters: new QueryParameters().Add("includeAllInSeries", faxAssociatedScripts));
         }
 
@@ -300,7 +298,7 @@ namespace SelleLio.Services
         {
             return _apiClient.PostAsync(
                 url: string.Format("/patients/{0}/scripts/methadone/{1}/remote-print", patientId, scriptId),
-                requestMimeType: MimeTypes.Json(),
+                accept: MimeTypes.Json(),
                 queryParameters: new QueryParameters().Add("includeAllInSeries", printAssociatedScripts));
         }
 
@@ -308,7 +306,7 @@ namespace SelleLio.Services
         {
             return _apiClient.PostAsync(
                 url: string.Format("/patients/{0}/scripts/suboxone/{1}/remote-print", patientId, scriptId),
-                requestMimeType: MimeTypes.Json(),
+                accept: MimeTypes.Json(),
                 queryParameters: new QueryParameters().Add("includeAllInSeries", printAssociatedScripts));
         }
 
@@ -316,32 +314,32 @@ namespace SelleLio.Services
         {
             return _apiClient.PostAsync(
                 url: string.Format("/patients/{0}/scripts/general/{1}/remote-print", patientId, scriptId),
-                requestMimeType: MimeTypes.Json());
+                accept: MimeTypes.Json());
         }
 
         public Task PrintCannabinoidScript(int patientId, int scriptId)
         {
             return _apiClient.PostAsync(
                 url: string.Format("/patients/{0}/scripts/cannabinoid/{1}/remote-print", patientId, scriptId),
-                requestMimeType: MimeTypes.Json());
+                accept: MimeTypes.Json());
         }
 
         public Task CancelMethadoneScript(int patientId, int scriptId, CancelScriptModel cancelScriptModel)
         {
             return _apiClient.PostAsync(
                 url: string.Format("/patients/{0}/scripts/methadone/{1}/cancel", patientId, scriptId),
-                requestMimeType: MimeTypes.Json(),
-                requestModel: cancelScriptModel,
-                responseMimeType: MimeTypes.Json<CancelScriptModel>());
+                accept: MimeTypes.Json(),
+                content: cancelScriptModel,
+                contentType: MimeTypes.Json<CancelScriptModel>());
         }
 
         public Task CancelSuboxoneScript(int patientId, int scriptId, CancelScriptModel cancelScriptModel)
         {
             return _apiClient.PostAsync(
                 url: string.Format("/patients/{0}/scripts/suboxone/{1}/cancel", patientId, scriptId),
-                requestMimeType: MimeTypes.Json(),
-                requestModel: cancelScriptModel,
-                responseMimeType: MimeTypes.Json<CancelScriptModel>());
+                accept: MimeTypes.Json(),
+                content: cancelScriptModel,
+                contentType: MimeTypes.Json<CancelScriptModel>());
         }
 
         /// <summary>
@@ -352,9 +350,9 @@ namespace SelleLio.Services
         {
             return _apiClient.PostAsync(
                 url: string.Format("patients/{0}/scripts/general/{1}/cancel", patientId, scriptId),
-                requestMimeType: MimeTypes.Json(),
-                requestModel: cancelScriptModel,
-                responseMimeType: MimeTypes.Json<GeneralScriptCancelModel>());
+                accept: MimeTypes.Json(),
+                content: cancelScriptModel,
+                contentType: MimeTypes.Json<GeneralScriptCancelModel>());
         }
 
         public Task<List<GeneralScriptCancelType>> GetGeneralScriptCancelTypeList()
@@ -366,15 +364,15 @@ namespace SelleLio.Services
 
         /// <summary>
         /// Posts the free-text script as a JSON string and gets back the medications the server
-        /// finds in it. As with the warning calls, requestMimeType decodes the reply.
+        /// finds in it.
         /// </summary>
         public Task<List<AutoDetectedMedicationModel>> FindMedsInCommentBasedScript(int patientId, string commentBasedScript)
         {
             return _apiClient.PostAsync<string, List<AutoDetectedMedicationModel>>(
                 url: string.Format("patients/{0}/scripts/general/detected-meds", patientId),
-                requestMimeType: MimeTypes.Json<List<AutoDetectedMedicationModel>>(),
-                requestModel: commentBasedScript,
-                responseMimeType: MimeTypes.Json<string>());
+                accept: MimeTypes.Json<List<AutoDetectedMedicationModel>>(),
+                content: commentBasedScript,
+                contentType: MimeTypes.Json<string>());
         }
 
         public Task<List<QuickMedModel>> GetQuickMeds()
@@ -399,9 +397,9 @@ namespace SelleLio.Services
         {
             return _apiClient.PostAsync<MedicationCommentModel, VoidType>(
                 url: string.Format("patients/scripts/general/medication-comment"),
-                requestMimeType: MimeTypes.Json(),
-                requestModel: model,
-                responseMimeType: MimeTypes.Json<MedicationCommentModel>());
+                accept: MimeTypes.Json(),
+                content: model,
+                contentType: MimeTypes.Json<MedicationCommentModel>());
         }
 
         public Task<string> GetMedicationDescriptionForScript(int patientId, int scriptId)

@@ -59,9 +59,9 @@ namespace SelleLio.Services
         {
             return _apiClient.PostAsync<ActivityLogModel, VoidType>(
                 url: string.Format("activity-log"),
-                requestMimeType: MimeTypes.None(),
-                requestModel: model,
-                responseMimeType: MimeTypes.Json<ActivityLogModel>());
+                accept: MimeTypes.None(),
+                content: model,
+                contentType: MimeTypes.Json<ActivityLogModel>());
         }
     }
 }
